@@ -4,7 +4,6 @@ using System.Text;
 using System.Linq;
 using System.Drawing;
 using DecodeUtils.Events;
-using DecodeUtils;
 using DecodeUtils.Enums;
 using MelleVel.Drawers.Mp500;
 using DecoderMPLogC.Business.Events.Mp300;

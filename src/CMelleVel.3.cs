@@ -4,7 +4,6 @@ using System.Text;
 
 using MelleVel.Drawers.Mp500;
 using DecodeUtils.Events;
-using MelleVel.Helpers;
 using DecodersHandler;
 
 namespace MelleVel

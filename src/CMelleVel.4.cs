@@ -1,4 +1,3 @@
-using System.Windows.Media;
 using DecodeUtils.Enums;
 using DecodersHandler;
 using MelleVel.Drawers.Mp500;

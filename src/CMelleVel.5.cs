@@ -2,16 +2,13 @@
 
 using System;
 using System.Collections.Generic;
-using DecodeUtils;
 using DecodeUtils.Enums;
 using DecodeUtils.Events;
 using DecodersHandler;
 using DecoderMPLogC;
 using DecoderMPLogC.Business.Events.Mp300.Contact;
 using DecoderMPLogC.Business.Events.Mp300.Contactless;
-using MPCacheUtils;
 using MelleVel.Drawers.Mp500;
-using MPSDK.MPCom;
 
 #endregion
 

@@ -8,17 +8,12 @@ using System.Runtime.Serialization.Formatters.Binary;
 using DecoderMPLogC;
 using DecodersHandler;
 using DecoderMPLogC.Business.Events.Mp300.Contact;
-using DecodeUtils;
-using DecodeUtils.DecStateMng;
-using DecodeUtils.Enums;
-using DecodeUtils.Errors;
 using DecodeUtils.Events;
 using MPCacheUtils.CacheDelta;
 using MPCacheUtils.CacheFactory;
 using MPCacheUtils.SerUtils;
 using MelleVel.CacheMng;
 using MelleVel.Drawers.Mp500;
-using MPModel.Entities.Project;
 using MPModel.Tools.ExtensionMethods;
 
 namespace MelleVel {

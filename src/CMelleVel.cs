@@ -1,24 +1,12 @@
 using System;
 using System.Collections.Generic;
-using DecodeUtils;
 using DecodeUtils.Events;
 using DecoderMPLogC;
-using DecodeLogC;
 using DecodersHandler;
 using DecodersHandler.Implementation;
-using MPSDK.MPCom.Response.UserDataDTO.Events;
-using MPSDK.MPCom.Response.UserDataDTO.Events.DTO;
 using MelleVel.Drawers.Mp500;
-using DecodeUtils.Enums;
-using MPCacheUtils.Cache;
 using System.Runtime.Serialization.Formatters.Binary;
-using DecodeUtils.ExtensionMethods;
-using MelleVel.Drawers.Mp500.SignalEvents;
 using MPCacheUtils.CacheDelta;
-using MPCacheUtils;
-using MPCacheUtils.Cache.Block;
-using MPCacheUtils.GenericCache;
-using CacheItems = System.Collections.Generic.Dictionary<MPCacheUtils.GenericCache.CacheItemKey, System.Collections.Generic.List<System.Byte[]>>;
 
 
 // clk=0 off,1 on
@@ -351,7 +339,7 @@ namespace MelleVel
 			// Two-pass rule: a block arriving while the decoder is in Decode mode with a Read
 			// cache is never decoded here; drawing data comes from the cache instead, and the
 			// block, even when null, is ignored.
-			if (_entryDecoder.DecoderMode.HasFlag(DecodersHandler.EDecoderMode.Decode) && _entryDecoder.CacheType == ECacheType.Read)
+			if (_entryDecoder.DecoderMode.HasFlag(EDecoderModes.Decode) && _entryDecoder.CacheType == ECacheType.Read)
 				// if the mode is Decode only and cachetype is Read,
 				// It's the second pass, the decoder doesn't need to decode
 				// It's a pass to get information from the cache right here
@@ -395,7 +383,7 @@ namespace MelleVel
 		
 				// The state delta is saved only after the block has been loaded, so the saved
 				// delta reflects the state at the end of this block.
-				if (_entryDecoder.DecoderMode.HasFlag(DecodersHandler.EDecoderMode.Cache) && _entryDecoder.CacheType == ECacheType.Read) {
+				if (_entryDecoder.DecoderMode.HasFlag(EDecoderModes.Cache) && _entryDecoder.CacheType == ECacheType.Read) {
 					CacheSaveStateDelta();
 				}
 			}

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Windows;
 using DecodersHandler;
-using DecodersHandler.Log;
 using DecoderMPLogC.Business.Events.Mp500;
 using System.Drawing;
-using DrawingModel;
 using DecoderMPLogC.Business.Events.Mp500.Contactless;
 using DecodeUtils.Events;
 using DecoderMPLogC.Enums;
@@ -14,7 +11,6 @@ using DecodeUtils.Enums;
 using DecoderMPLogC.Business.Mp500;
 using System.Globalization;
 using DecoderMPLogC;
-using DecodeUtils;
 using System.Linq;
 using MPModel.Tools.ExtensionMethods;
 
