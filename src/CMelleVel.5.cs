@@ -1302,11 +1302,11 @@ namespace MelleVel
                                     case CMpCharacterErrorEvent.ECharacterErrorType.BadCtrlFlag:
                                         l_pointData.Title = "?";
                                         l_pointData.Color = EventModel.ChartColors[EDrawEventValue.SignalError];
-                                        EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.SignalError], l_pointData);
                                         break;
                                     default:
                                         break;
                                 }
+                                EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.SignalError], l_pointData);
                             }
                             #endregion
                             #region Other Events

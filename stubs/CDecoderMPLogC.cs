@@ -23,8 +23,8 @@ namespace DecoderMPLogC
 		public CHeader Header { get; private set; }
 
 		/// <summary>
-		/// Decodes EntryFileName: decoding started, each block to the output strategy (the header
-		/// event first, NumberOfBlock counting down to 0, then a final call with -1 and no events),
+		/// Decodes EntryFileName: decoding started, each block to the output strategy (a header line
+		/// starts a block with the header event first, NumberOfBlock counting down to 0, then a final call with -1 and no events),
 		/// decoding ended. When loading the cache, no block is decoded.
 		/// </summary>
 		public void Run()
@@ -70,7 +70,7 @@ namespace DecoderMPLogC
 						Header = (CHeader)Create(words[1]);
 						Assign(Header, line);
 						blocks.Add(new CEventBlock());
-						blocks[0].EventList.Add(new CHeaderEvent { Header = Header, ValueNode = new CEventNode { Value = "Header Event" } });
+						blocks[blocks.Count - 1].EventList.Add(new CHeaderEvent { Header = Header, ValueNode = new CEventNode { Value = "Header Event" } });
 						break;
 					case "block":
 						blocks.Add(new CEventBlock());
