@@ -45,7 +45,7 @@ namespace MelleVel
 	{
 	    CPoint startPoint = new CPoint(eventDate, 1.0, eventDateEtu)
 	    {
-		Title = label.Append("(" + ((DecoderMPLogC.Business.Events.Mp300.Contactless.CMpSequenceEvent)cEventField).SequenceType.ToString()[0] + ")").ToString(),
+		Title = label.Append("(" + DecoderMPLogC.Business.Events.Mp300.Contactless.CMpSequenceEvent.GetSequenceTypeName(((DecoderMPLogC.Business.Events.Mp300.Contactless.CMpSequenceEvent)cEventField).SequenceType) + ")").ToString(),
 		Color = currentColor,
 		Sender = sender,
 		IsError = isError

@@ -16,7 +16,7 @@ namespace MelleVel.Tests
 			return File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "traces", name));
 		}
 
-		public static Dictionary<string, List<CPoint>> Run(string trace, Action<CDecoderMPLogC> setup = null, CMelleVel.ConvertToEtu convertToEtu = null)
+		public static Dictionary<string, List<CPoint>> Run(string trace, Action<CDecoderMPLogC> setup = null, CMelleVel.ConvertToEtu convertToEtu = null, Action<CMelleVel> created = null)
 		{
 			var path = Path.Combine(Path.GetTempPath(), "mellevel-test.trace");
 			File.WriteAllText(path, trace);
@@ -25,6 +25,7 @@ namespace MelleVel.Tests
 			var decoders = new CDecodersManager();
 			decoders.AddDecoder("log", decoder);
 			var drawer = new CMelleVel(decoders);
+			created?.Invoke(drawer);
 			drawer.InitDrawer("log", 372, 0, 3.57, "ns", new Dictionary<string, List<CPoint>>(), new Dictionary<string, CPoint>(),
 				convertToEtu ?? ((date, freq, etu) => date * freq / 1000 / etu), true);
 			decoder.Run();
