@@ -305,6 +305,7 @@ namespace MelleVel {
 		
 		private void CacheReadSKVList(System.IO.Stream fileStream, double fromXValue, double toXValue) {
 			int skvCount = CacheSerialUtils.CacheReadIntReversed(fileStream);
+			CacheSerialUtils.CacheReadListLongReversed(fileStream); // segment sizes, written before the count
 			
 			for(int i = 0; i < skvCount; i++) {
 			    CacheReadSKVSegment(fileStream, fromXValue, toXValue);
@@ -316,7 +317,7 @@ namespace MelleVel {
 			List<long> chunksSize = CacheSerialUtils.CacheReadListLongReversed(fileStream);
 			var absEndCacheKeySignatures = fileStream.Position;
 			var dataBlockSize = chunksSize.Sum();
-			fileStream.Position -= dataBlockSize;
+			fileStream.Position -= dataBlockSize + sizeof(int); // the int written after the header size
 			var dataSegmentSize = CacheSerialUtils.CacheReadLongReversed(fileStream);
 			fileStream.Position -= dataSegmentSize;
 

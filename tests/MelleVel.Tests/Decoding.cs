@@ -25,9 +25,9 @@ namespace MelleVel.Tests
 			var decoders = new CDecodersManager();
 			decoders.AddDecoder("log", decoder);
 			var drawer = new CMelleVel(decoders);
-			created?.Invoke(drawer);
 			drawer.InitDrawer("log", 372, 0, 3.57, "ns", new Dictionary<string, List<CPoint>>(), new Dictionary<string, CPoint>(),
 				convertToEtu ?? ((date, freq, etu) => date * freq / 1000 / etu), true);
+			created?.Invoke(drawer);
 			decoder.Run();
 			return EventModel.PointKeys().ToDictionary(key => key, key => EventModel.GetPoints_Lod(key));
 		}

@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DecoderMPLogC;
+using DecodersHandler;
+using Xunit;
+
+namespace MelleVel.Tests
+{
+	// J7 (save the cache at decoding end) and J8 (load a window of it at decoding start).
+	public class CacheTests
+	{
+		private static Action<CDecoderMPLogC> Cache(EDecoderModes mode, double fromPercent = 0, double toPercent = 100)
+		{
+			return decoder =>
+			{
+				decoder.DecoderMode = mode;
+				decoder.CacheType = ECacheType.Cpoint;
+				decoder.CacheFileName = "points";
+				decoder.FromPercent = fromPercent;
+				decoder.ToPercent = toPercent;
+			};
+		}
+
+		private static Dictionary<string, string[]> Shapes(Dictionary<string, List<CPoint>> signals)
+		{
+			return signals.ToDictionary(signal => signal.Key, signal => signal.Value.Shape());
+		}
+
+		[Fact]
+		public void SavedPointsAndSettingsLoadBack()
+		{
+			CMelleVel saver = null, loader = null;
+			var decoded = Decoding.Run(Decoding.Sample("contact.trace"), Cache(EDecoderModes.Decode | EDecoderModes.CacheSaving), created: drawer => saver = drawer);
+			var loaded = Decoding.Run("", Cache(EDecoderModes.CacheLoading), created: drawer => { loader = drawer; drawer.TimeUnity = "clk"; });
+
+			Assert.Equal(Shapes(decoded), Shapes(loaded));
+			Assert.Equal(saver.EtuThresholdDates, loader.EtuThresholdDates);
+			Assert.Equal(saver.EtuThresholdValues, loader.EtuThresholdValues);
+			Assert.Equal("ns", loader.TimeUnity);
+		}
+
+		[Fact]
+		public void WindowLoadsOnlyItsPartOfTheXRange()
+		{
+			Decoding.Run(Decoding.Sample("contact.trace"), Cache(EDecoderModes.Decode | EDecoderModes.CacheSaving));
+			var loaded = Decoding.Run("", Cache(EDecoderModes.CacheLoading, 0, 50));
+
+			Assert.Equal(new[] { "0:0", "200:1" }, loaded["C1"].Shape());
+			Assert.Equal(new[] { "50:1" }, loaded["Clock"].Shape());
+			Assert.True(loaded.Values.SelectMany(points => points).All(point => point.XValue <= 4500));
+		}
+	}
+}
