@@ -289,7 +289,8 @@ namespace DecodersHandler.Implementation
 		public event EventHandler EvtDecodingStarted;
 		public event EventHandler EvtDecodingEnded;
 
-		public CEventToOutputsStrategy(bool showInViewer, bool dispatchBlocks, CEventDecodedHandler handler)
+		/// <summary>What the second flag selects in the host is not known here; it changes nothing.</summary>
+		public CEventToOutputsStrategy(bool showInViewer, bool secondFlag, CEventDecodedHandler handler)
 		{
 			AddDecodedEvent(handler, showInViewer);
 		}
