@@ -49,5 +49,13 @@ namespace MelleVel.Tests
 
 			Assert.Equal(new[] { "1050:100", "2050:200", "3050:50" }, signals["Analog View"].Shape());
 		}
+
+		[Fact]
+		public void BurstRfSamplesOutsideTheCutAreLeftOut()
+		{
+			var signals = Decoding.Run(Decoding.Sample("mp500-measure.trace"), decoder => { decoder.CutFrom = 1500; decoder.CutTo = 2500; });
+
+			Assert.Equal(new[] { "2050:200" }, signals["Analog View"].Shape());
+		}
 	}
 }

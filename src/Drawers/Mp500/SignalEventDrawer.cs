@@ -1047,6 +1047,7 @@ namespace MelleVel.Drawers.Mp500
                         // The return value is the date of the last drawn sample, or 0 when none
                         // was drawn or the burst is not yet complete.
                         newStartDate = eventBase.EventDate;
+                        ++i;
                     }
                 }
 
