@@ -15,7 +15,7 @@ namespace MelleVel.Tests
 
 			Assert.Equal(new[] { "500:1:A5", "520:1:A5" }, signals["MP CAN 2"].Shape());
 			Assert.Equal(new[] { "600:1:02 00 A4", "650:1:02 00 A4" }, signals["Emulator App"].Shape());
-			Assert.Equal(new[] { "800:1:Emission", "800:0:Emission", "1010:0" }, signals["Emission"].Shape().Skip(4).Distinct());
+			Assert.Equal(new[] { "0:1:Emission", "200:1:Emission", "800:1:Emission", "800:0:Emission", "1010:0" }, signals["Emission"].Shape().Distinct());
 			Assert.Equal(new[] { "1000:1200", "1010:1200" }, signals["Measures"].Shape().Distinct());
 			Assert.Contains("400:1:Quick Flows", signals["Transitions"].Shape());
 		}
