@@ -6,7 +6,6 @@ using System.Collections.Generic;
 namespace DecodeUtils.Events
 {
 	/// <summary>Named node of a decoded event; Value holds its text ("Header Event", a sample value...).</summary>
-	[Serializable]
 	public class CEventNode
 	{
 		public string Value { get; set; }
@@ -88,7 +87,6 @@ namespace DecodeUtils.Enums
 	[Flags]
 	public enum ESpyEvents : uint
 	{
-		None = 0,
 		Target_Flags_cmd_re_registration = 0x1
 	}
 

@@ -80,7 +80,6 @@ namespace MPCacheUtils.CacheFactory
 				stream = new FileStream(Path.Combine(_folder, key), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite | FileShare.Delete);
 				_streams.Add(key, stream);
 			}
-			stream.Position = 0;
 			return stream;
 		}
 	}

@@ -332,7 +332,7 @@ namespace DecoderMPLogC.Business.Events.Mp300.Contactless
 	/// <summary>Character frame; its exact kind is given by the log event type.</summary>
 	public class CMpCharsEvent : CMp300LogEvent
 	{
-		public enum ECharsType { Data, Crc }
+		public enum ECharsType { Data }
 
 		public CMpCharsEvent() : base(EType.PROT_SUBPROT_FRAME_PCD) { }
 
