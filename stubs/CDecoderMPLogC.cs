@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using DecodersHandler;
 using DecodeUtils.Events;
@@ -24,8 +23,9 @@ namespace DecoderMPLogC
 
 		/// <summary>
 		/// Decodes EntryFileName: decoding started, each block to the output strategy (a header line
-		/// starts a block with the header event first, NumberOfBlock counting down to 0, then a final call with -1 and no events),
-		/// decoding ended. When loading the cache, no block is decoded.
+		/// starts a block with the header event first, NumberOfBlock counting down to 0, then a
+		/// final call with -1 and no events), decoding ended. When loading the cache, no block is
+		/// decoded.
 		/// </summary>
 		public void Run()
 		{
