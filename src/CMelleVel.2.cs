@@ -190,14 +190,14 @@ namespace MelleVel
                                 // Each status change adds two points at the same date: first the
                                 // previous level, then the new one. This draws a vertical edge.
                                 // |state - 1| gives the previous level for a two-state value, so 1
-                                // gives 0 and 0 gives 1. The last argument passes 0 for OFF and 1
+                                // gives 0 and 0 gives 1. The last argument passes 0 for ON and 1
                                 // otherwise. The cases below repeat this pattern.
                                 CPoint point = new CPoint(date, Math.Abs((int) ((CMpFcDetectEvent) mpEvent).StatusDetect - 1), currentPointAmplitude)
                                 {
                                     Color = EventModel.ChartColors[EDrawEventValue.FC_DETECT_STATUS],
                                     Sender = offset
                                 };
-                                EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.FC_DETECT_STATUS], point, cutFrom, ((CMpFcDetectEvent)mpEvent).StatusDetect == CMpFcDetectEvent.EFcDetectStatus.OFF ? 0 : 1);
+                                EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.FC_DETECT_STATUS], point, cutFrom, ((CMpFcDetectEvent)mpEvent).StatusDetect == CMpFcDetectEvent.EFcDetectStatus.ON ? 0 : 1);
 
                                 // The second point of the pair holds the new level. It uses the
                                 // overload without cutFrom.
@@ -222,7 +222,7 @@ namespace MelleVel
                                     Color = EventModel.ChartColors[EDrawEventValue.FC_DETECT_EXT_STATUS],
                                     Sender = offset
                                 };
-                                EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.FC_DETECT_EXT_STATUS], point, cutFrom, ((CMpFcDetectExtEvent)mpEvent).StatusDetect == CMpFcDetectExtEvent.EFcDetectExtStatus.OFF ? 0 : 1);
+                                EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.FC_DETECT_EXT_STATUS], point, cutFrom, ((CMpFcDetectExtEvent)mpEvent).StatusDetect == CMpFcDetectExtEvent.EFcDetectExtStatus.ON ? 0 : 1);
 
                                 point = new CPoint(date, (int) ((CMpFcDetectExtEvent) mpEvent).StatusDetect, currentPointAmplitude)
                                             {
@@ -246,7 +246,7 @@ namespace MelleVel
                                     Color = EventModel.ChartColors[EDrawEventValue.FS_DETECT_STATUS],
                                     Sender = offset
                                 };
-                                EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.FS_DETECT_STATUS], point, cutFrom, ((CMpFsDetectEvent)mpEvent).StatusDetect == CMpFsDetectEvent.EFsDetectStatus.OFF ? 0 : 1);
+                                EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.FS_DETECT_STATUS], point, cutFrom, ((CMpFsDetectEvent)mpEvent).StatusDetect == CMpFsDetectEvent.EFsDetectStatus.ON ? 0 : 1);
 
                                 point = new CPoint(date, (int) ((CMpFsDetectEvent) mpEvent).StatusDetect, currentPointAmplitude)
                                             {
@@ -269,7 +269,7 @@ namespace MelleVel
                                     Color = EventModel.ChartColors[EDrawEventValue.TRIGGER_IN],
                                     Sender = offset
                                 };
-                                EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.TRIGGER_IN], point, cutFrom, ((CMpTriggerInEvent)mpEvent).StatusDetect == CMpTriggerInEvent.ETriggerInEventField.OFF ? 0 : 1);
+                                EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.TRIGGER_IN], point, cutFrom, ((CMpTriggerInEvent)mpEvent).StatusDetect == CMpTriggerInEvent.ETriggerInEventField.ON ? 0 : 1);
 
                                 point = new CPoint(date, (int) ((CMpTriggerInEvent) mpEvent).StatusDetect, currentPointAmplitude)
                                             {
@@ -289,7 +289,7 @@ namespace MelleVel
                                     Color = EventModel.ChartColors[EDrawEventValue.TRIGGER_OUT],
                                     Sender = offset
                                 };
-                                EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.TRIGGER_OUT], point, cutFrom, ((CMpTriggerOutEvent)mpEvent).StatusDetect == CMpTriggerOutEvent.ETriggerOutEventField.OFF ? 0 : 1);
+                                EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.TRIGGER_OUT], point, cutFrom, ((CMpTriggerOutEvent)mpEvent).StatusDetect == CMpTriggerOutEvent.ETriggerOutEventField.ON ? 0 : 1);
 
                                 point = new CPoint(date, (int) ((CMpTriggerOutEvent) mpEvent).StatusDetect, currentPointAmplitude)
                                             {
@@ -309,7 +309,7 @@ namespace MelleVel
                                     Color = EventModel.ChartColors[EDrawEventValue.PHASE_STATUS],
                                     Sender = offset
                                 };
-                                EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.PHASE_STATUS], point, cutFrom, ((CMpPhaseEvent)mpEvent).StatusDetect == CMpPhaseEvent.EPhaseStatus.OFF ? 0 : 1);
+                                EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.PHASE_STATUS], point, cutFrom, ((CMpPhaseEvent)mpEvent).StatusDetect == CMpPhaseEvent.EPhaseStatus.ON ? 0 : 1);
 
                                 point = new CPoint(date, (int) ((CMpPhaseEvent) mpEvent).StatusDetect, currentPointAmplitude)
                                             {

@@ -12,8 +12,8 @@ namespace MelleVel.Tests
 		{
 			var signals = Decoding.Run(Decoding.Sample("contactless.trace"));
 
-			Assert.Equal(new[] { "0:1", "100:0", "100:1", "2000:1", "2000:0" }, signals["FC Detect"].Shape());
-			Assert.Equal(new[] { "0:1", "200:0", "200:1", "1800:1", "1800:0" }, signals["Trigger In (CL)"].Shape());
+			Assert.Equal(new[] { "0:0", "100:0", "100:1", "2000:1", "2000:0" }, signals["FC Detect"].Shape());
+			Assert.Equal(new[] { "0:0", "200:0", "200:1", "1800:1", "1800:0" }, signals["Trigger In (CL)"].Shape());
 			Assert.Equal(new[] { "1000:1:(Z)", "1020:1:(Z)" }, signals["Sequence"].Shape());
 			Assert.Equal(new[] { "1100:1:(52)", "1180:1:(52)", "1300:1:(44)", "1380:1:(44)" }, signals["ISO 14443 Char"].Shape());
 			Assert.Equal(new[] { "1500:0:212/424" }, signals["Data Rate"].Shape());
