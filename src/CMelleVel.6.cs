@@ -199,7 +199,7 @@ namespace MelleVel {
 					}
 				}
 
-				double chunkXValue = deltaPointsList.Last().XValue;
+				double chunkXValue = deltaPointsList.First().XValue;
 				fileStream.Write(cPointsChunkCompressed, 0, cPointsChunkCompressed.Length);
 
 				long chunkSize = cPointsChunkCompressed.Length;

@@ -50,5 +50,17 @@ namespace MelleVel.Tests
 			Assert.Equal(new[] { "50:1" }, loaded["Clock"].Shape());
 			Assert.True(loaded.Values.SelectMany(points => points).All(point => point.XValue <= 4500));
 		}
+
+		[Fact]
+		public void WindowEndingInALaterChunkLoadsEveryPointOfTheWindow()
+		{
+			// 60000 points make two chunks of the saved signal; 0 to 90 % ends at X 539991, in the second.
+			var trace = "header CHeaderContactLess Identifier=MP300CL TraceType=DEVICE_MESSAGE\n" +
+				string.Concat(Enumerable.Range(0, 60000).Select(i => "CMpOtherEvent EventDate=" + i * 10 + "\n"));
+			Decoding.Run(trace, Cache(EDecoderModes.Decode | EDecoderModes.CacheSaving));
+			var loaded = Decoding.Run("", Cache(EDecoderModes.CacheLoading, 0, 90));
+
+			Assert.Equal(Enumerable.Range(0, 54000).Select(i => i * 10d), loaded["Other"].Select(point => point.XValue));
+		}
 	}
 }
