@@ -201,7 +201,10 @@ namespace MelleVel
 
                                 // The second point of the pair holds the new level. It uses the
                                 // overload without cutFrom.
-                                point = new CPoint(date, (int) ((CMpFcDetectEvent) mpEvent).StatusDetect, currentPointAmplitude);
+                                point = new CPoint(date, (int) ((CMpFcDetectEvent) mpEvent).StatusDetect, currentPointAmplitude)
+                                            {
+                                                Sender = offset
+                                            };
                                 EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.FC_DETECT_STATUS],
                                                            point);
 

@@ -385,12 +385,16 @@ namespace MelleVel
                                 case CMpAuxiliarySignalsChangedContactEvent.EEventAuxiliarySignals.Swp:
                                     {
                                         // Shifts SWP events back by the distance from the
-                                        // IMU-in-reset tick. The result is that eventDate always
-                                        // equals _firstSwpTick once a reset tick exists, and the
-                                        // ETU position is recomputed from the shifted date.
+                                        // IMU-in-reset tick to the first SWP edge after it, so
+                                        // that edge lands on the tick and later ones keep their
+                                        // spacing; the ETU position is recomputed from the
+                                        // shifted date.
                                         if (_firstSwpTick != 0)
                                         {
-                                            _SwpTickVariation = eventDate - _firstSwpTick;
+                                            if (_SwpTickVariation == 0)
+                                            {
+                                                _SwpTickVariation = eventDate - _firstSwpTick;
+                                            }
                                             eventDate -= _SwpTickVariation;
 
                                             if (ConvertToEtuEvent != null)
@@ -412,7 +416,10 @@ namespace MelleVel
                                     {
                                         if (_firstSwpTick != 0)
                                         {
-                                            _SwpTickVariation = eventDate - _firstSwpTick;
+                                            if (_SwpTickVariation == 0)
+                                            {
+                                                _SwpTickVariation = eventDate - _firstSwpTick;
+                                            }
                                             eventDate -= _SwpTickVariation;
 
                                             if (ConvertToEtuEvent != null)
@@ -504,8 +511,9 @@ namespace MelleVel
                             if (auxEvent.Event == CMpAuxiliarySignalsChangedContactEvent.EEventAuxiliarySignals.ImuInReset)
                             {
                                 // Records the reference tick that later SWP and SWP2 edges are
-                                // shifted back to.
+                                // shifted back to; the next edge measures the shift again.
                                 _firstSwpTick = eventDate;
+                                _SwpTickVariation = 0;
                             }
                         }
 
@@ -515,11 +523,10 @@ namespace MelleVel
                 case CMPLogType.EMPLogEventType.MpCharacterEnd:
                 case DecoderMPLogC.CMPLogType.EMPLogEventType.MpData:
                     {
-                        // Marks an SWP CLF character as in progress whenever any character event
-                        // is seen, including ISO ones; a later Eofs1 clears it only if it removes
-                        // an untitled start point.
-                        _CharSwpClfRunning = true;
-                        _CharSwpClfRunning = true;
+                        // Any character event ends the open SWP frames: an SWP character draws
+                        // its own start and end points, so the next start bit keeps them.
+                        _CharSwpClfRunning = false;
+                        _CharSwpUiccRunning = false;
 
                         CMpCharacterEvent charEvent = (CMpCharacterEvent)logEvent;
                         switch (charEvent.Protocol)
@@ -540,15 +547,14 @@ namespace MelleVel
                                         {
                                             _freq = _freqForce;
                                         }
-                                        // The result is discarded; the end point below carries the
-                                        // current _etuValue rather than a converted position.
-                                        ConvertToEtuEvent(charEvent.EventDateEnd, _freq, _etuValue);
+                                        // The end point is placed at the character's end date.
+                                        etuValue = ConvertToEtuEvent(charEvent.EventDateEnd, _freq, _etuValue);
                                     }
 
                                     var tramaName = EventModel.SignalNames[EDrawEventValue.Trama];
                                     EventModel.AddKey(tramaName);
 
-                                    pointEventModel = new CPoint(charEvent.EventDateEnd, 1, _etuValue){Sender = indexSender};
+                                    pointEventModel = new CPoint(charEvent.EventDateEnd, 1, etuValue){Sender = indexSender};
                                     // The colour follows the sender recorded at the start bit, not
                                     // this event's sender.
                                     if (_lastISOSender == ESender.Host)
@@ -611,7 +617,7 @@ namespace MelleVel
                                     // dangling marker.
                                     if (_CharIsoRunning && tramaCount > 0)
                                     {
-                                        EventModel.RemovePoint(trama, tramaCount - 1);
+                                        EventModel.RemovePoint(trama, --tramaCount);
                                     }
 
                                     // X of the last frame point, read after any removal above, and

@@ -34,9 +34,9 @@ namespace MelleVel
                 // Remembers the last Icc-max fragment event. Its date is used for the label once
                 // four fragments have been collected.
                 CMPLogEvent l_lastswpuiccpadd = null;
-                // Holds the shifted Icc-max fragments. This list is local, so fragments left over
-                // at the end of a block are dropped and not joined with the next block.
-                List<double> l_scan = new List<double>();
+                // Holds the shifted Icc-max fragments. The list is kept between blocks, so a
+                // value cut across two blocks is joined by the next block.
+                List<double> l_scan = _iccMaxScan;
                 List<CEventBase> l_eventList = new List<CEventBase>();
                 double l_etu = 0;
 
@@ -133,14 +133,12 @@ namespace MelleVel
                         // Cast event to a MPLog event
                         CMPLogEvent l_event = l_eventList[l_index] as CMPLogEvent;
 
-                        //Get the direction code                        
-                        Byte dirat = DecodeUtils.Enums.CSenderLabel.DirectionIndex(l_event.Direction);
-
                         #region Switch Box
-                        // Entries that are not CMPLogEvent are skipped. The DirectionIndex call
-                        // just above already reads l_event.Direction, before this null check.
+                        // Entries that are not CMPLogEvent are skipped.
                         if (l_event != null)
                         {
+                            //Get the direction code                        
+                            Byte dirat = DecodeUtils.Enums.CSenderLabel.DirectionIndex(l_event.Direction);
                             // A block number of -1 marks a block that is being closed, so no
                             // further points are added from it.
                             if (l_eventBlock.NumberOfBlock == -1)
@@ -601,13 +599,14 @@ namespace MelleVel
                                     if (l_mpEvent.Event == CMpAuxiliarySignalsChangedContactEvent.EEventAuxiliarySignals.RSTLEnable)
                                     {
                                         // Once a NewFrequency tick is known, RSTL and RSTR-out
-                                        // dates are moved back onto that tick. The offset stays in
-                                        // _SwpTickVariation. Worked numbers: first tick 1000,
-                                        // event 1250 gives an offset of 250, and the point is
-                                        // drawn at 1000.
+                                        // dates are moved back by the offset of the first edge
+                                        // after it, kept in _SwpTickVariation. Worked numbers:
+                                        // tick 1000, edges 1250 and 1400 give an offset of 250,
+                                        // and the points are drawn at 1000 and 1150.
                                         if (_firstSwpTick != 0)
                                         {
-                                            _SwpTickVariation = l_dDate - _firstSwpTick;
+                                            if (_SwpTickVariation == 0)
+                                                _SwpTickVariation = l_dDate - _firstSwpTick;
                                             l_dDate = l_dDate - _SwpTickVariation;
                                             if (ConvertToEtuEvent != null)
                                             {
@@ -624,7 +623,8 @@ namespace MelleVel
                                     {
                                         if (_firstSwpTick != 0)
                                         {
-                                            _SwpTickVariation = l_dDate - _firstSwpTick;
+                                            if (_SwpTickVariation == 0)
+                                                _SwpTickVariation = l_dDate - _firstSwpTick;
                                             l_dDate = l_dDate - _SwpTickVariation;
                                             if (ConvertToEtuEvent != null)
                                             {
@@ -709,8 +709,9 @@ namespace MelleVel
                                 else if (l_mpEvent.Event == CMpAuxiliarySignalsChangedContactEvent.EEventAuxiliarySignals.NewFrequency)
                                 {
                                     // Sets the reference tick that later RSTL and RSTR-out edges
-                                    // are moved onto.
+                                    // are moved onto; the next edge measures the offset again.
                                     _firstSwpTick = l_dDate;
+                                    _SwpTickVariation = 0;
                                 }
                             }
                             #endregion
@@ -2107,9 +2108,7 @@ namespace MelleVel
                                         ConvertToEtuEvent(l_lastswpuiccpadd.EventDate, _freq, _etuValue);
                                     }
 
-                                    // The ".##" format gives no leading zero, so 0.5 shows as
-                                    // ".5", and 0 shows as an empty number.
-                                    l_pointData = new CPoint(l_lastswpuiccpadd.EventDate, 0) { Sender = dirat, Title = value.ToString(".##") + unit, Color = EventModel.ChartColors[EDrawEventValue.SignalMaxCurrent] };
+                                    l_pointData = new CPoint(l_lastswpuiccpadd.EventDate, 0) { Sender = dirat, Title = value.ToString("0.##") + unit, Color = EventModel.ChartColors[EDrawEventValue.SignalMaxCurrent] };
                                     EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.SignalMaxCurrent], l_pointData);
                                     l_lastswpuiccpadd = l_event;
 
@@ -2124,9 +2123,8 @@ namespace MelleVel
 
                     if (l_eventBlock.NumberOfBlock == 0 && _clkEvents[0, 0] != -1)
                     {
-                        // No null check here, unlike the other calls. With no ConvertToEtuEvent
-                        // subscriber this throws and the handler shows the error.
-                        l_etu = ConvertToEtuEvent(_lastEventDate, _freq, _etuValue);
+                        if (ConvertToEtuEvent != null)
+                            l_etu = ConvertToEtuEvent(_lastEventDate, _freq, _etuValue);
                         l_pointData = new CPoint(_lastEventDate, 1, l_etu);
                         if (_header.ConfigurationFlags.EventDateUnit == CConfigurationFlags.EEventDateUnit.EventDateUnitTime
                                 && _freq > 0
@@ -2199,12 +2197,14 @@ namespace MelleVel
                                 {
                                     break;
                                 }
-                                // Samples before the cut start skip one period each. The sample
-                                // itself is still drawn, one period later. Worked numbers: start
-                                // 0, delay 10, period 5 and cut 12 give a first sample moved from
-                                // 10 to 15.
+                                // Samples before the cut start are dropped, one period each.
+                                // Worked numbers: start 0, delay 10, period 5 and cut 12 drop
+                                // the sample at 10 and draw the next one at 15.
                                 if (_startBurstMeasureTime + _measurementDelay + l_offset * _measurementPeriod < _entryDecoder.CutFrom)
+                                {
                                     l_offset++;
+                                    continue;
+                                }
                                 if (_startBurstMeasureTime + _measurementDelay + l_offset * _measurementPeriod > _entryDecoder.CutTo)
                                     break;
                                 // Sample n is drawn at start + delay + n·period. The samples are
@@ -2233,8 +2233,8 @@ namespace MelleVel
                                 {
                                     break;
                                 }
-                                // Voltage samples before the cut start are dropped, not moved,
-                                // unlike current samples.
+                                // Voltage samples before the cut start are dropped, as current
+                                // samples are.
                                 if (_startBurstMeasureTime + _measurementDelay + l_offset * _measurementPeriod < _entryDecoder.CutFrom)
                                     l_offset++;
                                 else

@@ -165,7 +165,6 @@ namespace MelleVel {
 
 			//stats
 			int totalCount = 0;
-			CacheSerialUtils.CacheWriteInt(totalCount, fileStream);
 
 			if (kp.Value != null) {
 				var signalKeyStats = EventModel.GetSignalStats(kp.Key);
@@ -175,6 +174,7 @@ namespace MelleVel {
 				_cacheXValueMin = Math.Min(_cacheXValueMin, xValueMin);
 				_cacheXValueMax = Math.Max(_cacheXValueMax, xValueMax);
 			}
+			CacheSerialUtils.CacheWriteInt(totalCount, fileStream);
 
 			kp.Value.Position = 0;
 

@@ -105,6 +105,8 @@ namespace MelleVel
 		List<DecodeUtils.Events.CEventBase> _burstCurrentEventList;
 		List<DecodeUtils.Events.CEventBase> _burstVoltageEventList;
 		List<DecodeUtils.Events.CEventBase> _burstRfEventList;
+		//Icc max fragments not yet joined into a value
+		readonly List<double> _iccMaxScan = new List<double>();
 		#region Chars start/Stop Variables
 		private bool _CharIsoRunning;
 		private bool _CharSwpClfRunning;
@@ -251,6 +253,7 @@ namespace MelleVel
 			} else {
 				_burstRfEventList.Clear();
 			}
+			_iccMaxScan.Clear();
 
 
 			_VccSpyMeasurePrevious = 0;
@@ -381,9 +384,9 @@ namespace MelleVel
 					throw ex;
 				}
 		
-				// The state delta is saved only after the block has been loaded, so the saved
-				// delta reflects the state at the end of this block.
-				if (_entryDecoder.DecoderMode.HasFlag(EDecoderModes.Cache) && _entryDecoder.CacheType == ECacheType.Read) {
+				// While the cache is being written, the state delta is saved after each block has
+				// been loaded, so the saved delta reflects the state at the end of this block.
+				if (_entryDecoder.DecoderMode.HasFlag(EDecoderModes.CacheSaving) && _entryDecoder.CacheType == ECacheType.Cpoint) {
 					CacheSaveStateDelta();
 				}
 			}

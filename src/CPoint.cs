@@ -87,7 +87,7 @@ namespace MelleVel {
 		
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return HashCode.Combine(XValue, YValue, EtuValue, OtherIndication, IsError);
 		}
 	}
 }

@@ -14,7 +14,6 @@ namespace DecodersHandler
 	public enum EDecoderModes
 	{
 		Decode = 1,
-		Cache = 2,
 		CacheSaving = 4,
 		CacheLoading = 8
 	}

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DecoderMPLogC;
 using DecodersHandler;
+using MelleVel.Drawers.Mp500;
 using Xunit;
 
 namespace MelleVel.Tests
@@ -38,6 +39,28 @@ namespace MelleVel.Tests
 			Assert.Equal(saver.EtuThresholdDates, loader.EtuThresholdDates);
 			Assert.Equal(saver.EtuThresholdValues, loader.EtuThresholdValues);
 			Assert.Equal("ns", loader.TimeUnity);
+		}
+
+		[Fact]
+		public void EachBlockIsCachedSoViewedPointsLeaveMemoryWhileDecoding()
+		{
+			var inMemory = -1;
+			var trace = "header CHeaderContact Identifier=MPSM TraceType=Contact_Trace\n" +
+				string.Concat(Enumerable.Range(1, 150).Select(i => "CMpCharacterErrorEvent EventDate=" + i + " Error=Parity\n")) +
+				"block\nCMpCharacterErrorEvent EventDate=5000 Error=Parity\n";
+			Decoding.Run(trace, Cache(EDecoderModes.Decode | EDecoderModes.CacheSaving), (date, freq, etu) =>
+			{
+				if (date == 5000)
+				{
+					// The viewer takes all but the newest hundred, which the cache took at the
+					// first block's end.
+					EventModel.GetPoints_Lod("Errors");
+					inMemory = EventModel.CountPoints("Errors");
+				}
+				return 0;
+			});
+
+			Assert.Equal(100, inMemory);
 		}
 
 		[Fact]
