@@ -52,5 +52,20 @@ namespace MelleVel.Tests
 			Assert.Equal(4, EventModel.GetPoints_Cache("S").Count);
 			Assert.Equal(0, EventModel.CountPoints("S"));
 		}
+
+		[Fact]
+		public void ClearedKeyHandsOutItsNewPoints()
+		{
+			EventModel.InitModelData();
+			EventModel.IsDecodingEnded = true;
+			AddPoints(10);
+			EventModel.GetPoints_Lod("S");
+
+			EventModel.ClearData();
+			AddPoints(4);
+			Assert.Equal(4, EventModel.GetPoints_Lod("S").Count);
+			Assert.Equal(4, EventModel.GetPoints_Cache("S").Count);
+			Assert.Equal(4, EventModel.GetSignalStats("S").Count);
+		}
 	}
 }

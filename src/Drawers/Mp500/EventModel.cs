@@ -230,7 +230,11 @@ namespace MelleVel.Drawers.Mp500
                 InitKey(key);
                 points = Model[key];
             }
-            points.Add(point);
+            // The passes read the list under its lock on the drawing thread.
+            lock (points)
+            {
+                points.Add(point);
+            }
         }
 
         /// <summary>
@@ -414,7 +418,10 @@ namespace MelleVel.Drawers.Mp500
                 Model.Add(key,new List<CPoint>());
             }
 
-            Model[key].Add(pt);
+            lock (Model[key])
+            {
+                Model[key].Add(pt);
+            }
         }
 
         /// <summary>
@@ -426,7 +433,10 @@ namespace MelleVel.Drawers.Mp500
         {
             if (Model.ContainsKey(key))
             {
-                Model[key].AddRange(pts);
+                lock (Model[key])
+                {
+                    Model[key].AddRange(pts);
+                }
             }
             else
             {
@@ -527,8 +537,8 @@ namespace MelleVel.Drawers.Mp500
         public static void ClearData()
         {
             // Model goes through Instance, which creates the model when needed, so this check
-            // never finds null. ClearData empties the points but keeps the counters and stats,
-            // which still hold the old serials.
+            // never finds null. The counters and stats go with the points, so new points for a
+            // known key start again from serial 0.
             if (Model == null)
             {
                 return;
@@ -541,6 +551,10 @@ namespace MelleVel.Drawers.Mp500
             }
 
             Model.Clear();
+            Instance._deletedPointsCount.Clear();
+            Instance._lodPointsCount.Clear();
+            Instance._cachePointsCount.Clear();
+            Instance._signalStats.Clear();
         }
 
         /// <summary>

@@ -164,17 +164,22 @@ namespace MelleVel.Drawers.Mp500
             _firstC7Detect = false;
             _firstC7Date = -1;
             _firstC7Y = 0;
+            _lastC7Change = 0;
 
             _firstC2Detect = false;
             _firstC2Date = -1;
             _firstC2Y = 0;
+            _lastC2Change = 0;
 
             _firstC1Detect = false;
             _firstC1Date = -1;
             _firstC1Y = 0;
+            _lastC1Change = 0;
 
             _firstS2Detected = false;
             _firstS1Detected = false;
+            _lastC6S1Change = 0;
+            _lastC6S2Change = 0;
             _firstC4Detected = false;
             _startDateLogicalSx = -1;
             _endDateLogicalSx = double.PositiveInfinity;
