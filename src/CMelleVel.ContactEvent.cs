@@ -285,10 +285,10 @@ namespace MelleVel
                                 // 0 so the ETU axis is not used across an unknown clock.
                                 if (stateChangeEvent.Contact == CMpSignalStateChangedEvent.EContacts.C7)
                                 {
-                                    // -1 in row 0 marks that no clock-off is pending; an off or
-                                    // stop event dated after the last edge also makes the ETU
-                                    // position unusable.
-                                    if (_clkEvents == null || _clkEvents[0, 0] == -1 || _clkEvents[0, 0] > xValue || _clkEvents[4, 0] > xValue)
+                                    // -1 in the ClkDetectOn row marks that no clock-off is
+                                    // pending; an off or stop event dated after the last edge also
+                                    // makes the ETU position unusable.
+                                    if (_clkEvents == null || _clkEvents[ClkDetectOn, ClkUnitNs] == -1 || _clkEvents[ClkDetectOn, ClkUnitNs] > xValue || _clkEvents[ClkChangeMeas, ClkUnitNs] > xValue)
                                     {
                                         etuValueClk = 0;
                                     }
@@ -634,7 +634,7 @@ namespace MelleVel
                                     // unreliable: the clock is off or stopped, or the ETU value
                                     // changed after the previous frame point. Same rule as the C7
                                     // check above.
-                                    if (_clkEvents == null || _clkEvents[0, 0] == -1 || _clkEvents[0, 0] > ultimaTrama || _clkEvents[4, 0] > ultimaTrama)
+                                    if (_clkEvents == null || _clkEvents[ClkDetectOn, ClkUnitNs] == -1 || _clkEvents[ClkDetectOn, ClkUnitNs] > ultimaTrama || _clkEvents[ClkChangeMeas, ClkUnitNs] > ultimaTrama)
                                     {
                                         other = 1;
                                     }
@@ -895,35 +895,36 @@ namespace MelleVel
                         {
                             case CMpClockEvent.EClockEvent.Off:
                                 // Clock off opens a frequency segment, drawn high from the last
-                                // UICC identification time if one is stored (row 2 not -1) and
-                                // otherwise from this event. _ClockToogle tracks whether a segment
-                                // is open, so repeated offs add only one start point.
+                                // UICC identification time if one is stored (ClkStartMeas not
+                                // -1) and otherwise from this event. _ClockToogle tracks whether a
+                                // segment is open, so repeated offs add only one start point.
                                 if(_ClockToogle == false)
                                 {
-                                    if (_clkEvents[2, 0] == -1)
+                                    if (_clkEvents[ClkStartMeas, ClkUnitNs] == -1)
                                     {
                                         pointEventModel = new CPoint(eventDate,1) { OtherIndication = 1, Sender = indexSender };
                                     }
                                     else
                                     {
-                                        pointEventModel = new CPoint(_clkEvents[2, 0],1) { OtherIndication = 1, Sender = indexSender };
+                                        pointEventModel = new CPoint(_clkEvents[ClkStartMeas, ClkUnitNs],1) { OtherIndication = 1, Sender = indexSender };
                                     }
                                     pointEventModel.Color = EventModel.ChartColors[EDrawEventValue.ClkFrequency];
                                     EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.ClkFrequency], pointEventModel);
                                     _ClockToogle = !_ClockToogle;
 
                                 }
-                                // _clkEvents rows hold date and ETU pairs: 0 off, 1 CLF
-                                // identified, 2 UICC identified, 3 start, 4 stop. -1 marks an
-                                // empty slot, and a date of 0 is never tested for.
-                                _clkEvents[0, 0] = eventDate;
-                                _clkEvents[0, 1] = etuValue;
+                                // _clkEvents rows hold date and ETU pairs: ClkDetectOn off,
+                                // ClkDetectOff CLF identified, ClkStartMeas UICC identified,
+                                // ClkEndMeas start, ClkChangeMeas stop. -1 marks an empty slot,
+                                // and a date of 0 is never tested for.
+                                _clkEvents[ClkDetectOn, ClkUnitNs] = eventDate;
+                                _clkEvents[ClkDetectOn, ClkUnitEtu] = etuValue;
                                 _UnknownFreq = true;
                                 break;
 
                             case CMpClockEvent.EClockEvent.IdentifiedClf:
-                                _clkEvents[1, 0] = eventDate;
-                                _clkEvents[1, 1] = etuValue;
+                                _clkEvents[ClkDetectOff, ClkUnitNs] = eventDate;
+                                _clkEvents[ClkDetectOff, ClkUnitEtu] = etuValue;
                                 // Closes an open segment at 0 and labels it with the frequency
                                 // only when a UICC identification made it known.
                                 if (_ClockToogle)
@@ -937,16 +938,17 @@ namespace MelleVel
                                     _ClockToogle = !_ClockToogle;
                                 }
                                 _UnknownFreq = true;
-                                // After CLF identification, every row except row 1 is reset to -1,
-                                // so the ETU checks above treat the clock as running again.
-                                _clkEvents[0, 0] = -1;
-                                _clkEvents[0, 1] = -1;
-                                _clkEvents[2, 0] = -1;
-                                _clkEvents[2, 1] = -1;
-                                _clkEvents[3, 0] = -1;
-                                _clkEvents[3, 1] = -1;
-                                _clkEvents[4, 0] = -1;
-                                _clkEvents[4, 1] = -1;
+                                // After CLF identification, every row except ClkDetectOff is
+                                // reset to -1, so the ETU checks above treat the clock as running
+                                // again.
+                                _clkEvents[ClkDetectOn, ClkUnitNs] = -1;
+                                _clkEvents[ClkDetectOn, ClkUnitEtu] = -1;
+                                _clkEvents[ClkStartMeas, ClkUnitNs] = -1;
+                                _clkEvents[ClkStartMeas, ClkUnitEtu] = -1;
+                                _clkEvents[ClkEndMeas, ClkUnitNs] = -1;
+                                _clkEvents[ClkEndMeas, ClkUnitEtu] = -1;
+                                _clkEvents[ClkChangeMeas, ClkUnitNs] = -1;
+                                _clkEvents[ClkChangeMeas, ClkUnitEtu] = -1;
                                 break;
 
                             case CMpClockEvent.EClockEvent.IdentifiedUicc:
@@ -955,24 +957,24 @@ namespace MelleVel
                                 // becomes 13.56. This is the only place that clears _UnknownFreq.
                                 _freq = evt.Frequency / 1000000d;
                                 _UnknownFreq = false;
-                                _clkEvents[2, 0] = eventDate;
-                                _clkEvents[2, 1] = etuValue;
+                                _clkEvents[ClkStartMeas, ClkUnitNs] = eventDate;
+                                _clkEvents[ClkStartMeas, ClkUnitEtu] = etuValue;
 
                                 break;
 
                             case CMpClockEvent.EClockEvent.StartClock:
-                                _clkEvents[3, 0] = eventDate;
-                                _clkEvents[3, 1] = etuValue;
+                                _clkEvents[ClkEndMeas, ClkUnitNs] = eventDate;
+                                _clkEvents[ClkEndMeas, ClkUnitEtu] = etuValue;
                                 // Start clock forgets any UICC identification time, so a later off
                                 // draws its segment from its own date.
-                                _clkEvents[2, 0] = -1;
-                                _clkEvents[2, 1] = -1;
+                                _clkEvents[ClkStartMeas, ClkUnitNs] = -1;
+                                _clkEvents[ClkStartMeas, ClkUnitEtu] = -1;
                                 break;
 
                             case CMpClockEvent.EClockEvent.StopClock:
                             case CMpClockEvent.EClockEvent.MsgStopClock:
-                                _clkEvents[4, 0] = eventDate;
-                                _clkEvents[4, 1] = etuValue;
+                                _clkEvents[ClkChangeMeas, ClkUnitNs] = eventDate;
+                                _clkEvents[ClkChangeMeas, ClkUnitEtu] = etuValue;
                                 // Adds two points at the same X on a stop, one titled and one
                                 // untitled. _ClockToogle is not flipped here, so the segment
                                 // counts as still open.

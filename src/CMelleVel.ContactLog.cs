@@ -981,8 +981,8 @@ namespace MelleVel
                                             // uncertain since the last IO point. That covers no
                                             // clock data, no lock-down on record, or a lock-down
                                             // or error later than that point. Note that
-                                            // _clkEvents[0,0] == -1 also marks it.
-                                            if (_clkEvents == null || _clkEvents[0, 0] == -1 || _clkEvents[0, 0] > previousDate || _clkEvents[4, 0] > previousDate)
+                                            // _clkEvents[ClkDetectOn, ClkUnitNs] == -1 also marks it.
+                                            if (_clkEvents == null || _clkEvents[ClkDetectOn, ClkUnitNs] == -1 || _clkEvents[ClkDetectOn, ClkUnitNs] > previousDate || _clkEvents[ClkChangeMeas, ClkUnitNs] > previousDate)
                                             {
                                                 otherIndication = 1;
                                             }
@@ -1761,13 +1761,13 @@ namespace MelleVel
                                             // otherwise at its own date.
                                             if (!_ClockToogle)
                                             {
-                                                if (_clkEvents[2, 0] == -1)
+                                                if (_clkEvents[ClkStartMeas, ClkUnitNs] == -1)
                                                 {
                                                     l_pointData = new CPoint(l_event.EventDate, 1, l_etu) { OtherIndication = 1, Sender = dirat };
                                                 }
                                                 else
                                                 {
-                                                    l_pointData = new CPoint(_clkEvents[2, 0], 1, _clkEvents[2, 1]) { OtherIndication = 1, Sender = dirat };
+                                                    l_pointData = new CPoint(_clkEvents[ClkStartMeas, ClkUnitNs], 1, _clkEvents[ClkStartMeas, ClkUnitEtu]) { OtherIndication = 1, Sender = dirat };
                                                 }
                                                 l_pointData.Color = EventModel.ChartColors[EDrawEventValue.ClockState];
                                                 EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.ClockState], l_pointData);
@@ -1775,16 +1775,16 @@ namespace MelleVel
                                             }
                                             // The lock-down date is kept so that ISO start bits
                                             // after it are marked as having an uncertain clock.
-                                            _clkEvents[0, 0] = l_dDate;
-                                            _clkEvents[0, 1] = l_etu;
+                                            _clkEvents[ClkDetectOn, ClkUnitNs] = l_dDate;
+                                            _clkEvents[ClkDetectOn, ClkUnitEtu] = l_etu;
                                             _UnknownFreq = true;
                                         }
                                         break;
                                     // Clock Lock Down Stop
                                     case CMpClockEvent.EClockEvent.LockDownStop:
                                         {
-                                            _clkEvents[1, 0] = l_dDate;
-                                            _clkEvents[1, 1] = l_etu;
+                                            _clkEvents[ClkDetectOff, ClkUnitNs] = l_dDate;
+                                            _clkEvents[ClkDetectOff, ClkUnitEtu] = l_etu;
                                             // The closing point shows the frequency only if it was
                                             // measured by a full lock-up to lock-up-stop pair in a
                                             // time-stamped log.
@@ -1803,33 +1803,33 @@ namespace MelleVel
                                             }
                                             _UnknownFreq = true;
                                             // All clock markers go back to -1, meaning "none".
-                                            // _clkEvents[1,*] keeps the stop date.
-                                            _clkEvents[0, 0] = -1;
-                                            _clkEvents[0, 1] = -1;
-                                            _clkEvents[2, 0] = -1;
-                                            _clkEvents[2, 1] = -1;
-                                            _clkEvents[3, 0] = -1;
-                                            _clkEvents[3, 1] = -1;
-                                            _clkEvents[4, 0] = -1;
-                                            _clkEvents[4, 1] = -1;
+                                            // The ClkDetectOff row keeps the stop date.
+                                            _clkEvents[ClkDetectOn, ClkUnitNs] = -1;
+                                            _clkEvents[ClkDetectOn, ClkUnitEtu] = -1;
+                                            _clkEvents[ClkStartMeas, ClkUnitNs] = -1;
+                                            _clkEvents[ClkStartMeas, ClkUnitEtu] = -1;
+                                            _clkEvents[ClkEndMeas, ClkUnitNs] = -1;
+                                            _clkEvents[ClkEndMeas, ClkUnitEtu] = -1;
+                                            _clkEvents[ClkChangeMeas, ClkUnitNs] = -1;
+                                            _clkEvents[ClkChangeMeas, ClkUnitEtu] = -1;
                                         }
                                         break;
                                     // Clock Lock Up
                                     case CMpClockEvent.EClockEvent.LockUp:
                                         {
                                             _UnknownFreq = true;
-                                            _clkEvents[2, 0] = l_dDate;
-                                            _clkEvents[2, 1] = l_etu;
+                                            _clkEvents[ClkStartMeas, ClkUnitNs] = l_dDate;
+                                            _clkEvents[ClkStartMeas, ClkUnitEtu] = l_etu;
                                         }
                                         break;
                                     // Clock Lock Up Stop
                                     case CMpClockEvent.EClockEvent.LockUpStop:
                                         {
-                                            _clkEvents[3, 0] = l_dDate;
-                                            _clkEvents[3, 1] = l_etu;
+                                            _clkEvents[ClkEndMeas, ClkUnitNs] = l_dDate;
+                                            _clkEvents[ClkEndMeas, ClkUnitEtu] = l_etu;
                                             if (_header.ConfigurationFlags.EventDateUnit != CConfigurationFlags.EEventDateUnit.EventDateUnitClock)
                                             {
-                                                if (_clkEvents[2, 0] != -1)
+                                                if (_clkEvents[ClkStartMeas, ClkUnitNs] != -1)
                                                 {
                                                     // Frequency in MHz from the lock-up window: the
                                                     // divider is divided by the window in ns and the
@@ -1837,7 +1837,7 @@ namespace MelleVel
                                                     // 400 ns window with divider 4 gives 1/100·1000 =
                                                     // 10. Equal dates give a division by zero, so the
                                                     // result is infinite, not zero.
-                                                    _freq = ((1 / ((_clkEvents[3, 0] - _clkEvents[2, 0]) / (l_headerContact.ClockDivider))) * 1000);
+                                                    _freq = ((1 / ((_clkEvents[ClkEndMeas, ClkUnitNs] - _clkEvents[ClkStartMeas, ClkUnitNs]) / (l_headerContact.ClockDivider))) * 1000);
                                                     // A zero result falls back to the forced frequency.
                                                     // An infinite one does not.
                                                     if (_freq == 0)
@@ -1851,8 +1851,8 @@ namespace MelleVel
                                                     _UnknownFreq = false;
                                                 }
                                             }
-                                            _clkEvents[2, 0] = -1;
-                                            _clkEvents[2, 1] = -1;
+                                            _clkEvents[ClkStartMeas, ClkUnitNs] = -1;
+                                            _clkEvents[ClkStartMeas, ClkUnitEtu] = -1;
                                         }
                                         break;
                                     // Parity Error / lost filing  
@@ -1862,8 +1862,8 @@ namespace MelleVel
                                     // _ClockToogle.
                                     case CMpClockEvent.EClockEvent.ParityError:
                                         {
-                                            _clkEvents[4, 0] = l_dDate;
-                                            _clkEvents[4, 1] = l_etu;
+                                            _clkEvents[ClkChangeMeas, ClkUnitNs] = l_dDate;
+                                            _clkEvents[ClkChangeMeas, ClkUnitEtu] = l_etu;
                                             if (_ClockToogle)
                                             {
                                                 l_pointData = new CPoint(l_event.EventDate, 0, l_etu) { OtherIndication = 1, Color = EventModel.ChartColors[EDrawEventValue.ClockState], Sender = dirat };
@@ -2121,7 +2121,7 @@ namespace MelleVel
                     }
                     // Set the measure start date.
 
-                    if (l_eventBlock.NumberOfBlock == 0 && _clkEvents[0, 0] != -1)
+                    if (l_eventBlock.NumberOfBlock == 0 && _clkEvents[ClkDetectOn, ClkUnitNs] != -1)
                     {
                         if (ConvertToEtuEvent != null)
                             l_etu = ConvertToEtuEvent(_lastEventDate, _freq, _etuValue);

@@ -20,10 +20,10 @@ namespace MelleVel
 		    currentLabel = DecoderMPLogC.Business.Events.Mp300.Contactless.CMpCharsEvent.GetCharsTypeName(((DecoderMPLogC.Business.Events.Mp300.Contactless.CMpCharsEvent)cEventField).Type);
 		}
 	    }
-	    string eventType = EventModel.SignalNames[(EDrawEventValue)50];
+	    string eventType = EventModel.SignalNames[EDrawEventValue.Event_Char_IsoCl];
 	    if (vicinity)
 	    {
-		eventType = EventModel.SignalNames[(EDrawEventValue)51];
+		eventType = EventModel.SignalNames[EDrawEventValue.Event_Char_Vic];
 	    }
 	    CPoint startPoint = new CPoint(eventDate, 1.0, eventDateEtu)
 	    {
@@ -50,7 +50,7 @@ namespace MelleVel
 		Sender = sender,
 		IsError = isError
 	    };
-	    EventModel.AddEventToModel(EventModel.SignalNames[(EDrawEventValue)44], startPoint);
+	    EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.Event_Sequence], startPoint);
 	    CPoint endPoint = new CPoint(eventDate + duration, 1.0, eventDateEtu + durationEtu)
 	    {
 		Title = label.ToString(),
@@ -58,7 +58,7 @@ namespace MelleVel
 		Sender = sender,
 		IsError = isError
 	    };
-	    EventModel.AddEventToModel(EventModel.SignalNames[(EDrawEventValue)44], endPoint);
+	    EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.Event_Sequence], endPoint);
 	}
 
 	/// <summary>

@@ -26,8 +26,7 @@ namespace DecodersHandler
 	}
 
 	/// <summary>
-	/// Keys of the signal name and colour tables. Event_Sequence, Event_Char_IsoCl and
-	/// Event_Char_Vic are read by number (44, 50, 51).
+	/// Keys of the signal name and colour tables.
 	/// </summary>
 	public enum EDrawEventValue
 	{
