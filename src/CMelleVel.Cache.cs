@@ -69,7 +69,7 @@ namespace MelleVel {
 			}
 		}
 		
-		private string GetDataRateTxLabel(int dataCode) {
+		private string GetDataRateLabel(int dataCode) {
 			switch(dataCode) {
 				case 0:
 					return "106";
@@ -359,15 +359,15 @@ namespace MelleVel {
 				return new List<CPoint>();
 			}
 			
-			var uncompressedData = new byte[dataSize];
-			fileStream.Read(uncompressedData, 0, (int) dataSize);
+			var compressedData = new byte[dataSize];
+			fileStream.Read(compressedData, 0, (int) dataSize);
 			var stream = new MemoryStream();
-			using(var compressedStream = new MemoryStream(uncompressedData)){
+			using(var compressedStream = new MemoryStream(compressedData)){
 				using(var decompressor = new DeflateStream(compressedStream, CompressionMode.Decompress))	{
 					decompressor.CopyTo(stream);
 				}
 			}
-			uncompressedData = stream.ToArray();
+			var uncompressedData = stream.ToArray();
 			var ret = new List<CPoint>();
 			int dataLength = uncompressedData.Length;
 

@@ -240,19 +240,19 @@ namespace MelleVel
                                 }
                                 else
                                 {
-                                    var falongEdgeSignalName = CMpSignalStateChangedEvent.GetSignalContactsName(stateChangeEvent.Contact, false);
-                                    var pointsCount = EventModel.CountPoints(falongEdgeSignalName);
+                                    var fallingEdgeSignalName = CMpSignalStateChangedEvent.GetSignalContactsName(stateChangeEvent.Contact, false);
+                                    var pointsCount = EventModel.CountPoints(fallingEdgeSignalName);
                                     if (0 < pointsCount)
                                     {
                                         // Restores the level only when the trace currently sits at
                                         // 0.5; otherwise the event falls through to the break with
                                         // no point added.
-                                        if (EventModel.GetPoint(falongEdgeSignalName, pointsCount - 1).YValue == 0.5)
+                                        if (EventModel.GetPoint(fallingEdgeSignalName, pointsCount - 1).YValue == 0.5)
                                         {
                                             pointEventModel = stateChangeEvent.Contact == CMpSignalStateChangedEvent.EContacts.Aux ? new CPoint(eventDate, 0.5, etuValue){Sender = indexSender} : new CPoint(eventDate, 0.5){Sender = indexSender};
-                                            AddAndCheckContactPoint(falongEdgeSignalName, pointEventModel);
-                                            pointEventModel = stateChangeEvent.Contact == CMpSignalStateChangedEvent.EContacts.Aux ? new CPoint(eventDate, _previousStablePosition[falongEdgeSignalName].YValue, etuValue){Sender = indexSender} : new CPoint(eventDate, _previousStablePosition[falongEdgeSignalName].YValue){Sender = indexSender};
-                                            AddAndCheckContactPoint(falongEdgeSignalName, pointEventModel);
+                                            AddAndCheckContactPoint(fallingEdgeSignalName, pointEventModel);
+                                            pointEventModel = stateChangeEvent.Contact == CMpSignalStateChangedEvent.EContacts.Aux ? new CPoint(eventDate, _previousStablePosition[fallingEdgeSignalName].YValue, etuValue){Sender = indexSender} : new CPoint(eventDate, _previousStablePosition[fallingEdgeSignalName].YValue){Sender = indexSender};
+                                            AddAndCheckContactPoint(fallingEdgeSignalName, pointEventModel);
                                             return;
                                         }
                                     }
@@ -272,9 +272,9 @@ namespace MelleVel
                                 // taken as 0 at X 0.
                                 if (pointsCount > 1)
                                 {
-                                    CPoint pointEventModel2 = EventModel.GetPoint(name, pointsCount - 1);
-                                    xValue = pointEventModel2.XValue;
-                                    yValue = pointEventModel2.YValue;
+                                    CPoint lastPoint = EventModel.GetPoint(name, pointsCount - 1);
+                                    xValue = lastPoint.XValue;
+                                    yValue = lastPoint.YValue;
                                 }
 
                                 double etuValueClk = etuValue;
@@ -580,10 +580,10 @@ namespace MelleVel
                                 // example "(3B)".
                                 if (charEvent.Sender == ESender.SwpClf || charEvent.Sender == ESender.SwpUicc)
                                 {
-                                    var w=charEvent.Sender == ESender.SwpClf ? EventModel.SignalNames[EDrawEventValue.SwpClf] : EventModel.SignalNames[EDrawEventValue.SwpUicc];
-                                    EventModel.AddKey(w);
+                                    var swpName=charEvent.Sender == ESender.SwpClf ? EventModel.SignalNames[EDrawEventValue.SwpClf] : EventModel.SignalNames[EDrawEventValue.SwpUicc];
+                                    EventModel.AddKey(swpName);
                                     pointEventModel = new CPoint(eventDate, 1){Sender = indexSender, Color = charEvent.Sender == ESender.SwpClf ? EventModel.ChartColors[EDrawEventValue.SwpClf] : EventModel.ChartColors[EDrawEventValue.SwpUicc]};
-                                    EventModel.AddPoint(w, pointEventModel);
+                                    EventModel.AddPoint(swpName, pointEventModel);
 
                                     pointEventModel = new CPoint(charEvent.EventDateEnd, 1){Sender = indexSender};
                                     if (charEvent.Sender == ESender.SwpClf)
@@ -596,7 +596,7 @@ namespace MelleVel
                                         pointEventModel.Color = EventModel.ChartColors[EDrawEventValue.SwpUicc];
                                         pointEventModel.Title = @"(" + charEvent.Char.ToString(@"X2") + @")";
                                     }
-                                    EventModel.AddPoint(w, pointEventModel);
+                                    EventModel.AddPoint(swpName, pointEventModel);
                                 }
                                 break;
                         }
@@ -653,20 +653,20 @@ namespace MelleVel
 
                             case EProtocol.SecureElement:
                                 {
-                                    var w = startBiteEvent.Sender == ESender.SwpClf ? EventModel.SignalNames[EDrawEventValue.SwpClf] : EventModel.SignalNames[EDrawEventValue.SwpUicc];
-                                    EventModel.AddKey(w);
+                                    var swpName = startBiteEvent.Sender == ESender.SwpClf ? EventModel.SignalNames[EDrawEventValue.SwpClf] : EventModel.SignalNames[EDrawEventValue.SwpUicc];
+                                    EventModel.AddKey(swpName);
 
-                                    var wCount = EventModel.CountPoints(w);
+                                    var swpCount = EventModel.CountPoints(swpName);
                                     // A start bit during an open SWP frame for the same sender
                                     // replaces that frame's pending start point.
-                                    if (((startBiteEvent.Sender == ESender.SwpClf && _CharSwpClfRunning) || (startBiteEvent.Sender == ESender.SwpUicc && _CharSwpUiccRunning)) && wCount > 0)
+                                    if (((startBiteEvent.Sender == ESender.SwpClf && _CharSwpClfRunning) || (startBiteEvent.Sender == ESender.SwpUicc && _CharSwpUiccRunning)) && swpCount > 0)
                                     {
-                                        EventModel.RemovePoint(w, wCount - 1);
+                                        EventModel.RemovePoint(swpName, swpCount - 1);
                                     }
 
                                     pointEventModel = new CPoint(eventDate, 1){Sender = indexSender};
                                     pointEventModel.Color = startBiteEvent.Sender == ESender.SwpClf ? EventModel.ChartColors[EDrawEventValue.SwpClf] : EventModel.ChartColors[EDrawEventValue.SwpUicc];
-                                    EventModel.AddPoint(w, pointEventModel);
+                                    EventModel.AddPoint(swpName, pointEventModel);
 
                                     if (startBiteEvent.Sender == ESender.SwpClf)
                                     {

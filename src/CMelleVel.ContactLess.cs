@@ -339,9 +339,9 @@ namespace MelleVel
                                 var ptQty = EventModel.CountPoints(drawedEventName);
                                 if (ptQty > 1)
                                 {
-                                    var lastRealevation = EventModel.GetPoint(drawedEventName, ptQty - 1);
-                                    var yValue = lastRealevation.YValue;
-                                    var xValue = lastRealevation.XValue;
+                                    var lastPoint = EventModel.GetPoint(drawedEventName, ptQty - 1);
+                                    var yValue = lastPoint.YValue;
+                                    var xValue = lastPoint.XValue;
                                     if (Math.Abs((int) ((CMpModulationStateEvent) mpEvent).State) == yValue &&
                                         date > xValue)
                                     {
@@ -582,7 +582,7 @@ namespace MelleVel
                                     // 0x6 gives tx = 2 and rx = 1.
                                     var txDR = otherEvent.Data & 0x3;
                                     var rxDR = (otherEvent.Data & 0xC) >> 2;
-                                    strPoint.Append(  GetDataRateTxLabel(rxDR) + "/" + GetDataRateTxLabel(txDR));
+                                    strPoint.Append(  GetDataRateLabel(rxDR) + "/" + GetDataRateLabel(txDR));
                                 }
 
                                 point = new CPoint(date, 0, currentPointAmplitude)

@@ -33,7 +33,7 @@ namespace MelleVel
                 CHeaderContact l_headerContact = null;
                 // Remembers the last Icc-max fragment event. Its date is used for the label once
                 // four fragments have been collected.
-                CMPLogEvent l_lastswpuiccpadd = null;
+                CMPLogEvent l_lastIccMaxEvent = null;
                 // Holds the shifted Icc-max fragments. The list is kept between blocks, so a
                 // value cut across two blocks is joined by the next block.
                 List<double> l_scan = _iccMaxScan;
@@ -138,7 +138,7 @@ namespace MelleVel
                         if (l_event != null)
                         {
                             //Get the direction code                        
-                            Byte dirat = DecodeUtils.Enums.CSenderLabel.DirectionIndex(l_event.Direction);
+                            Byte l_indexSender = DecodeUtils.Enums.CSenderLabel.DirectionIndex(l_event.Direction);
                             // A block number of -1 marks a block that is being closed, so no
                             // further points are added from it.
                             if (l_eventBlock.NumberOfBlock == -1)
@@ -233,11 +233,11 @@ namespace MelleVel
                                                 // point instead.
                                                 if (l_event.EventShouldNotBeDisplayed)
                                                 {
-                                                    l_pointData = new CPoint(l_cutFrom, l_pointData.YValue == 0 ? 1 : 0, l_etu) { Sender = dirat };
+                                                    l_pointData = new CPoint(l_cutFrom, l_pointData.YValue == 0 ? 1 : 0, l_etu) { Sender = l_indexSender };
                                                 }
                                                 else
                                                 {
-                                                    l_pointData = new CPoint(l_cutFrom, l_pointData.YValue, l_etu) { Sender = dirat };
+                                                    l_pointData = new CPoint(l_cutFrom, l_pointData.YValue, l_etu) { Sender = l_indexSender };
                                                     _previousGlitches[l_contactname] = l_pointData;
                                                 }
                                                 AddAndCheckContactPoint(l_contactname, l_pointData);
@@ -257,11 +257,11 @@ namespace MelleVel
                                                 }
                                                 if (l_event.EventShouldNotBeDisplayed)
                                                 {
-                                                    l_pointData = new CPoint(l_cutFrom, l_pointData.YValue == 0 ? 1 : 0, l_etu) { Sender = dirat };
+                                                    l_pointData = new CPoint(l_cutFrom, l_pointData.YValue == 0 ? 1 : 0, l_etu) { Sender = l_indexSender };
                                                 }
                                                 else
                                                 {
-                                                    l_pointData = new CPoint(l_cutFrom, l_pointData.YValue, l_etu) { Sender = dirat };
+                                                    l_pointData = new CPoint(l_cutFrom, l_pointData.YValue, l_etu) { Sender = l_indexSender };
                                                     _previousGlitches[l_contactname] = l_pointData;
                                                 }
                                                 AddAndCheckContactPoint(l_contactname, l_pointData);
@@ -301,14 +301,14 @@ namespace MelleVel
                                             // Only AuxiliaryChange points carry an etu value. The
                                             // other auxiliary contacts are drawn on time alone.
                                             l_pointData =
-                                                l_mpEvent.Contact == CMpSignalStateChangedEvent.EContacts.AuxiliaryChange ? new CPoint(l_dDate, l_oldStatus, l_etu) { Sender = dirat }
-                                                : new CPoint(l_dDate, l_oldStatus) { Sender = dirat };
+                                                l_mpEvent.Contact == CMpSignalStateChangedEvent.EContacts.AuxiliaryChange ? new CPoint(l_dDate, l_oldStatus, l_etu) { Sender = l_indexSender }
+                                                : new CPoint(l_dDate, l_oldStatus) { Sender = l_indexSender };
                                             _previousStablePosition[l_contactAuxName] = l_pointData;
                                             // Low
                                             AddAndCheckContactPoint(l_contactAuxName, l_pointData);
                                             // Close glitch
-                                            l_pointData = l_mpEvent.Contact == CMpSignalStateChangedEvent.EContacts.AuxiliaryChange ? new CPoint(l_dDate, 0.5f, l_etu) { Sender = dirat }
-                                                : new CPoint(l_dDate, 0.5f) { Sender = dirat };
+                                            l_pointData = l_mpEvent.Contact == CMpSignalStateChangedEvent.EContacts.AuxiliaryChange ? new CPoint(l_dDate, 0.5f, l_etu) { Sender = l_indexSender }
+                                                : new CPoint(l_dDate, 0.5f) { Sender = l_indexSender };
                                             AddAndCheckContactPoint(l_contactAuxName, l_pointData);
                                         }
                                         else
@@ -320,16 +320,16 @@ namespace MelleVel
                                             if (0 < l_count && EventModel.GetPoint(l_contactInOutName, l_count - 1).YValue == 0.5f) // 0.5f <=> 'X' <=> Glitch
                                             {
                                                 l_pointData =
-                                                    l_mpEvent.Contact == CMpSignalStateChangedEvent.EContacts.AuxiliaryChange ? new CPoint(l_dDate, 0.5f, l_etu) { Sender = dirat }
-                                                    : new CPoint(l_dDate, 0.5f) { Sender = dirat };
+                                                    l_mpEvent.Contact == CMpSignalStateChangedEvent.EContacts.AuxiliaryChange ? new CPoint(l_dDate, 0.5f, l_etu) { Sender = l_indexSender }
+                                                    : new CPoint(l_dDate, 0.5f) { Sender = l_indexSender };
                                                 AddAndCheckContactPoint(l_contactInOutName, l_pointData);
                                                 // This index assumes a matching Low edge has already
                                                 // saved the stable position. Without one, the
                                                 // dictionary lookup throws and the handler shows the
                                                 // error.
                                                 l_pointData =
-                                                    l_mpEvent.Contact == CMpSignalStateChangedEvent.EContacts.AuxiliaryChange ? new CPoint(l_dDate, _previousStablePosition[l_contactInOutName].YValue, l_etu) { Sender = dirat }
-                                                    : new CPoint(l_dDate, _previousStablePosition[l_contactInOutName].YValue) { Sender = dirat };
+                                                    l_mpEvent.Contact == CMpSignalStateChangedEvent.EContacts.AuxiliaryChange ? new CPoint(l_dDate, _previousStablePosition[l_contactInOutName].YValue, l_etu) { Sender = l_indexSender }
+                                                    : new CPoint(l_dDate, _previousStablePosition[l_contactInOutName].YValue) { Sender = l_indexSender };
                                                 AddAndCheckContactPoint(l_contactInOutName, l_pointData);
 
                                             }
@@ -373,7 +373,7 @@ namespace MelleVel
                                                 {
                                                     if ((previousPosition != 0) && (l_event.EventDate > previousDate))
                                                     {
-                                                        CPoint l_pointToClose = new CPoint(l_event.EventDate, previousPosition, contactEtu) { Sender = dirat };
+                                                        CPoint l_pointToClose = new CPoint(l_event.EventDate, previousPosition, contactEtu) { Sender = l_indexSender };
                                                         // If it is a close point
                                                         if (previousPosition == 0.5) // 0.5f <=> 'X' <=> Glitch
                                                         {
@@ -384,7 +384,7 @@ namespace MelleVel
                                                     }
                                                 }
                                                 // Add a falling point
-                                                l_pointData = new CPoint(l_event.EventDate, 0, contactEtu) { Sender = dirat };
+                                                l_pointData = new CPoint(l_event.EventDate, 0, contactEtu) { Sender = l_indexSender };
                                                 if (l_isCloseAGlitch)
                                                 {
                                                     l_pointData.Color = EventModel.ChartColors[EDrawEventValue.ExtendedGlitch];
@@ -397,7 +397,7 @@ namespace MelleVel
                                                 if (l_headerContact.Thresholds != 0 || l_mpEvent.Contact == CMpSignalStateChangedEvent.EContacts.SwpUiccChanged) // Datalogs are the exception on 7816-3
                                                 {
                                                     // Add a rising point
-                                                    l_pointData = new CPoint(l_event.EventDate, 1, contactEtu) { Sender = dirat };
+                                                    l_pointData = new CPoint(l_event.EventDate, 1, contactEtu) { Sender = l_indexSender };
                                                     AddAndCheckContactPoint(l_contactname, l_pointData);
                                                 }
                                             }
@@ -410,7 +410,7 @@ namespace MelleVel
                                                 // when the last recorded point was not already high.
                                                 if (EventModel.CountPoints(l_contactname) > 1 && _previousGlitches[l_contactname].YValue != 1 && previousPosition != 0 && l_event.EventDate > previousDate)
                                                 {
-                                                    CPoint l_pointToClose = new CPoint(l_event.EventDate, previousPosition, contactEtu) { Sender = dirat };
+                                                    CPoint l_pointToClose = new CPoint(l_event.EventDate, previousPosition, contactEtu) { Sender = l_indexSender };
                                                     // If it is a close point
                                                     if (previousPosition == 0.5) // 0.5f <=> 'X' <=> Glitch
                                                     {
@@ -425,11 +425,11 @@ namespace MelleVel
                                                 if (l_headerContact.Thresholds != 0 || l_mpEvent.Contact == CMpSignalStateChangedEvent.EContacts.SwpUiccChanged) // Datalogs are the exception on 7816-3
                                                 {
                                                     // Add a falling point
-                                                    l_pointData = new CPoint(l_event.EventDate, 0, contactEtu) { Sender = dirat };
+                                                    l_pointData = new CPoint(l_event.EventDate, 0, contactEtu) { Sender = l_indexSender };
                                                     AddAndCheckContactPoint(l_contactname, l_pointData);
                                                 }
                                                 // Add a rising point
-                                                l_pointData = new CPoint(l_event.EventDate, 1, contactEtu) { Sender = dirat };
+                                                l_pointData = new CPoint(l_event.EventDate, 1, contactEtu) { Sender = l_indexSender };
                                                 if (l_isCloseAGlitch)
                                                 {
                                                     l_pointData.Color = EventModel.ChartColors[EDrawEventValue.ExtendedGlitch];
@@ -482,7 +482,7 @@ namespace MelleVel
                                             // above.
                                             if (EventModel.CountPoints(l_contactname) > 1 && _previousGlitches[l_contactname].YValue != 0 && previousPosition != 1 && l_event.EventDate > previousDate)
                                             {
-                                                CPoint l_pointToClose = new CPoint(l_event.EventDate, 0, contactEtu) { Sender = dirat };
+                                                CPoint l_pointToClose = new CPoint(l_event.EventDate, 0, contactEtu) { Sender = l_indexSender };
                                                 // If it is a close point
                                                 if (previousPosition == 0.5) // 0.5f <=> 'X' <=> Glitch
                                                 {
@@ -492,7 +492,7 @@ namespace MelleVel
                                                 AddAndCheckContactPoint(l_contactname, l_pointToClose);
                                             }
                                             // Add a falling point
-                                            l_pointData = new CPoint(l_event.EventDate, 1, contactEtu) { Sender = dirat };
+                                            l_pointData = new CPoint(l_event.EventDate, 1, contactEtu) { Sender = l_indexSender };
                                             if (l_isCloseAGlitch)
                                             {
                                                 l_pointData.Color = EventModel.ChartColors[EDrawEventValue.ExtendedGlitch];
@@ -501,7 +501,7 @@ namespace MelleVel
                                             if (l_headerContact.Thresholds != 0 || l_mpEvent.Contact == CMpSignalStateChangedEvent.EContacts.SwpUiccChanged) // Datalogs are the exception on 7816-3
                                             {
                                                 // Add a rising point
-                                                l_pointData = new CPoint(l_event.EventDate, 0, contactEtu) { Sender = dirat };
+                                                l_pointData = new CPoint(l_event.EventDate, 0, contactEtu) { Sender = l_indexSender };
                                                 AddAndCheckContactPoint(l_contactname, l_pointData);
                                             }
                                         }
@@ -514,7 +514,7 @@ namespace MelleVel
                                             // for null before reading its level.
                                             if (EventModel.CountPoints(l_contactname) > 1 && _previousGlitches[l_contactname] != null && _previousGlitches[l_contactname].YValue != 0 && previousPosition != 1 && l_event.EventDate > previousDate)
                                             {
-                                                CPoint l_pointToClose = new CPoint(l_event.EventDate, 0, contactEtu) { Sender = dirat };
+                                                CPoint l_pointToClose = new CPoint(l_event.EventDate, 0, contactEtu) { Sender = l_indexSender };
                                                 // If it is a close point
                                                 if (previousPosition == 0.5) // 0.5f <=> 'X' <=> Glitch
                                                 {
@@ -530,7 +530,7 @@ namespace MelleVel
                                                 AddAndCheckContactPoint(l_contactname, l_pointData);
                                             }
                                             // Add a rising point
-                                            l_pointData = new CPoint(l_event.EventDate, 0, contactEtu) { Sender = dirat };
+                                            l_pointData = new CPoint(l_event.EventDate, 0, contactEtu) { Sender = l_indexSender };
                                             if (l_isCloseAGlitch)
                                             {
                                                 l_pointData.Color = EventModel.ChartColors[EDrawEventValue.ExtendedGlitch];
@@ -583,15 +583,15 @@ namespace MelleVel
                                         if ((l_mpEvent.Event == CMpAuxiliarySignalsChangedContactEvent.EEventAuxiliarySignals.RSTLEnable && !_enableLogicalS1)
                                              || (l_mpEvent.Event == CMpAuxiliarySignalsChangedContactEvent.EEventAuxiliarySignals.RSTROutEnable && !_enableLogicalS2))
                                         {
-                                            AddAndCheckContactPoint(l_auxSignalEventName, new CPoint(l_cutFrom, 0, 0) { Sender = dirat });
+                                            AddAndCheckContactPoint(l_auxSignalEventName, new CPoint(l_cutFrom, 0, 0) { Sender = l_indexSender });
                                         }
                                         else if (l_mpEvent.EdgeStatus == CMpAuxiliarySignalsChangedContactEvent.EEdgeStatusEvent.Fall)
                                         {
-                                            AddAndCheckContactPoint(l_auxSignalEventName, l_event.EventShouldNotBeDisplayed ? new CPoint(l_cutFrom, 0, 0) { Sender = dirat } : new CPoint(l_cutFrom, 1, 0) { Sender = dirat });
+                                            AddAndCheckContactPoint(l_auxSignalEventName, l_event.EventShouldNotBeDisplayed ? new CPoint(l_cutFrom, 0, 0) { Sender = l_indexSender } : new CPoint(l_cutFrom, 1, 0) { Sender = l_indexSender });
                                         }
                                         else
                                         {
-                                            AddAndCheckContactPoint(l_auxSignalEventName, l_event.EventShouldNotBeDisplayed ? new CPoint(l_cutFrom, 1, 0) { Sender = dirat } : new CPoint(l_cutFrom, 0, 0) { Sender = dirat });
+                                            AddAndCheckContactPoint(l_auxSignalEventName, l_event.EventShouldNotBeDisplayed ? new CPoint(l_cutFrom, 1, 0) { Sender = l_indexSender } : new CPoint(l_cutFrom, 0, 0) { Sender = l_indexSender });
                                         }
                                     }
                                     bool l_eventShouldNotBeTakeIntoAccount = false;
@@ -642,7 +642,7 @@ namespace MelleVel
                                     {
                                         if (l_mpEvent.EdgeStatus == CMpAuxiliarySignalsChangedContactEvent.EEdgeStatusEvent.Fall)
                                         {
-                                            l_pointData = new CPoint(l_dDate, 1, l_etu) { Sender = dirat };
+                                            l_pointData = new CPoint(l_dDate, 1, l_etu) { Sender = l_indexSender };
                                             // Add closure point
                                             if (l_eventShouldNotBeTakeIntoAccount)
                                             {
@@ -660,11 +660,11 @@ namespace MelleVel
                                             {
                                                 AddAndCheckContactPoint(l_auxSignalEventName, l_pointData);
                                             }
-                                            l_pointData = new CPoint(l_dDate, 0, l_etu) { Sender = dirat };
+                                            l_pointData = new CPoint(l_dDate, 0, l_etu) { Sender = l_indexSender };
                                         }
                                         else
                                         {
-                                            l_pointData = new CPoint(l_dDate, 0, l_etu) { Sender = dirat };
+                                            l_pointData = new CPoint(l_dDate, 0, l_etu) { Sender = l_indexSender };
                                             // Add closure point
                                             if (!l_event.EventShouldNotBeDisplayed)
                                             {
@@ -672,7 +672,7 @@ namespace MelleVel
                                             }
                                             if (!l_eventShouldNotBeTakeIntoAccount)
                                             {
-                                                l_pointData = new CPoint(l_dDate, 1, l_etu) { Sender = dirat };
+                                                l_pointData = new CPoint(l_dDate, 1, l_etu) { Sender = l_indexSender };
                                             }
                                         }
                                     }
@@ -682,23 +682,23 @@ namespace MelleVel
                                         // both points of the edge.
                                         if (l_mpEvent.EdgeStatus == CMpAuxiliarySignalsChangedContactEvent.EEdgeStatusEvent.Fall)
                                         {
-                                            l_pointData = new CPoint(l_dDate, 1, l_etu) { Sender = dirat };
+                                            l_pointData = new CPoint(l_dDate, 1, l_etu) { Sender = l_indexSender };
                                             // Add closure point
                                             if (!l_event.EventShouldNotBeDisplayed)
                                             {
                                                 AddAndCheckContactPoint(l_auxSignalEventName, l_pointData);
                                             }
-                                            l_pointData = new CPoint(l_dDate, 0, l_etu) { Sender = dirat };
+                                            l_pointData = new CPoint(l_dDate, 0, l_etu) { Sender = l_indexSender };
                                         }
                                         else
                                         {
-                                            l_pointData = new CPoint(l_dDate, 0, l_etu) { Sender = dirat };
+                                            l_pointData = new CPoint(l_dDate, 0, l_etu) { Sender = l_indexSender };
                                             // Add closure point
                                             if (!l_event.EventShouldNotBeDisplayed)
                                             {
                                                 AddAndCheckContactPoint(l_auxSignalEventName, l_pointData);
                                             }
-                                            l_pointData = new CPoint(l_dDate, 1, l_etu) { Sender = dirat };
+                                            l_pointData = new CPoint(l_dDate, 1, l_etu) { Sender = l_indexSender };
                                         }
                                     }
                                     if (!l_event.EventShouldNotBeDisplayed)
@@ -750,7 +750,7 @@ namespace MelleVel
                                                 string l_isoCharName = EventModel.SignalNames[EDrawEventValue.ContactIO];
                                                 EventModel.AddKey(l_isoCharName);
 
-                                                l_pointData = new CPoint(l_event.EventDateEnd, 1, l_etu) { Sender = dirat };
+                                                l_pointData = new CPoint(l_event.EventDateEnd, 1, l_etu) { Sender = l_indexSender };
                                                 if (_lastISOSender == ESender.UICC)
                                                 {
                                                     l_pointData.Color = EventModel.ChartColors[EDrawEventValue.ContactIO_UICC];
@@ -781,7 +781,7 @@ namespace MelleVel
 
                                                 // Create data entry if doesn't exist
                                                 EventModel.AddKey(l_SWPCharName);
-                                                l_pointData = new CPoint(l_event.EventDateEnd, 1) { Sender = dirat };
+                                                l_pointData = new CPoint(l_event.EventDateEnd, 1) { Sender = l_indexSender };
                                                 if (l_mpEvent.Sender == ESender.CLF)
                                                 {
                                                     l_pointData.Color = EventModel.ChartColors[EDrawEventValue.CharASWP];
@@ -813,7 +813,7 @@ namespace MelleVel
 
                                                 // Create data entry if doesn't exist
                                                 EventModel.AddKey(l_ContactUsbCharName);
-                                                l_pointData = new CPoint(l_event.EventDateEnd, 1) { Sender = dirat };
+                                                l_pointData = new CPoint(l_event.EventDateEnd, 1) { Sender = l_indexSender };
                                                 l_pointData.Color = l_mpEvent.Type == CMpCharacterEvent.EType.Master ? EventModel.ChartColors[EDrawEventValue.CharUSBMaster] : EventModel.ChartColors[EDrawEventValue.CharUSB];
                                                 l_pointData.Title = "(" + l_mpEvent.Char.ToString("X2") + ")";
 
@@ -845,7 +845,7 @@ namespace MelleVel
                                                 EventModel.AddKey(l_ContactI2cCharName);
                                                 l_pointData = new CPoint(l_event.EventDateEnd, 1) { Color = EventModel.ChartColors[EDrawEventValue.CharI2C] };
                                                 l_pointData.Title = "(" + l_mpEvent.Char.ToString("X2") + ")";
-                                                l_pointData.Sender = dirat;
+                                                l_pointData.Sender = l_indexSender;
 
                                                 int l_pointsCount = EventModel.CountPoints(l_ContactI2cCharName);
                                                 if (l_pointsCount > 1)
@@ -870,7 +870,7 @@ namespace MelleVel
 
                                                 // Create data entry if doesn't exist
                                                 EventModel.AddKey(l_spiMasterCharName);
-                                                l_pointData = new CPoint(l_event.EventDateEnd, 1) { Sender = dirat };
+                                                l_pointData = new CPoint(l_event.EventDateEnd, 1) { Sender = l_indexSender };
                                                 l_pointData.Color = EventModel.ChartColors[EDrawEventValue.CharSPIMaster];
                                                 l_pointData.Title = "(" + l_mpEvent.Char.ToString("X2") + ")";
                                                 EventModel.AddPoint(l_spiMasterCharName, l_pointData);
@@ -882,7 +882,7 @@ namespace MelleVel
 
                                                 // Create data entry if doesn't exist
                                                 EventModel.AddKey(l_spiSlaveCharName);
-                                                l_pointData = new CPoint(l_event.EventDateEnd, 1) { Sender = dirat };
+                                                l_pointData = new CPoint(l_event.EventDateEnd, 1) { Sender = l_indexSender };
                                                 l_pointData.Color = EventModel.ChartColors[EDrawEventValue.CharSPISlave];
                                                 l_pointData.Title = "(" + l_mpEvent.Char.ToString("X2") + ")";
                                                 EventModel.AddPoint(l_spiSlaveCharName, l_pointData);
@@ -904,7 +904,7 @@ namespace MelleVel
 
                                                 // Create data entry if doesn't exist
                                                 EventModel.AddKey(l_ContactDclbCharName);
-                                                l_pointData = new CPoint(l_event.EventDateEnd, 1) { Sender = dirat };
+                                                l_pointData = new CPoint(l_event.EventDateEnd, 1) { Sender = l_indexSender };
                                                 if (l_mpEvent.Sender == ESender.DCLB_Command || l_mpEvent.Sender == ESender.DCLB_OpenCommand)
                                                 {
                                                     l_pointData.Color = EventModel.ChartColors[EDrawEventValue.CharDCLCommand];
@@ -934,7 +934,7 @@ namespace MelleVel
 
                                                 // Create data entry if doesn't exist
                                                 EventModel.AddKey(l_ContactDclbCharName);
-                                                l_pointData = new CPoint(l_event.EventDateEnd, 1) { Sender = dirat };
+                                                l_pointData = new CPoint(l_event.EventDateEnd, 1) { Sender = l_indexSender };
                                                 l_pointData.Color = EventModel.ChartColors[EDrawEventValue.CharDCL];
                                                 l_pointData.Title = "(" + l_mpEvent.Char.ToString("X2") + ")";
                                                 EventModel.AddPoint(l_ContactDclbCharName, l_pointData);
@@ -990,7 +990,7 @@ namespace MelleVel
                                             {
                                                 otherIndication = 1;
                                             }
-                                            l_pointData = new CPoint(l_event.EventDate, 1, l_etu) { Sender = dirat, OtherIndication = otherIndication };
+                                            l_pointData = new CPoint(l_event.EventDate, 1, l_etu) { Sender = l_indexSender, OtherIndication = otherIndication };
                                             // The sender of this start bit picks the colour of the
                                             // later IO edges and of the matching end point.
                                             _lastISOSender = l_mpEvent.Sender;
@@ -1026,7 +1026,7 @@ namespace MelleVel
                                                 }
                                             }
                                             // Else, start a new measure !
-                                            l_pointData = new CPoint(l_event.EventDate, 1) { Sender = dirat };
+                                            l_pointData = new CPoint(l_event.EventDate, 1) { Sender = l_indexSender };
                                             if (l_mpEvent.Sender == ESender.CLF)
                                             {
                                                 l_pointData.Color = EventModel.ChartColors[EDrawEventValue.CharASWP];
@@ -1067,7 +1067,7 @@ namespace MelleVel
                                                 }
                                             }
                                             // Else, start a new measure !
-                                            l_pointData = new CPoint(l_event.EventDate, 1) { Sender = dirat };
+                                            l_pointData = new CPoint(l_event.EventDate, 1) { Sender = l_indexSender };
                                             // The colour is set after the point is added to the
                                             // model. It takes effect only if AddPoint stores the
                                             // same object.
@@ -1096,7 +1096,7 @@ namespace MelleVel
 
                                             }
                                             // Else, start a new measure !
-                                            l_pointData = new CPoint(l_event.EventDate, 1) { Sender = dirat };
+                                            l_pointData = new CPoint(l_event.EventDate, 1) { Sender = l_indexSender };
                                             l_pointData.Color = EventModel.ChartColors[EDrawEventValue.CharI2C];
 
                                             EventModel.AddPoint(l_ContactI2cCharName, l_pointData);
@@ -1122,7 +1122,7 @@ namespace MelleVel
                                                 // other protocols use EventDate. Both are the same
                                                 // value here, because l_dDate is changed only in the
                                                 // auxiliary branch.
-                                                l_pointData = new CPoint(l_dDate, 1) { Sender = dirat, Color = EventModel.ChartColors[EDrawEventValue.CharSPIMaster] };
+                                                l_pointData = new CPoint(l_dDate, 1) { Sender = l_indexSender, Color = EventModel.ChartColors[EDrawEventValue.CharSPIMaster] };
                                                 EventModel.AddPoint(l_spiMasterCharName, l_pointData);
                                                 _CharSpiMasterRunning = true;
                                             }
@@ -1139,7 +1139,7 @@ namespace MelleVel
                                                 {
                                                     EventModel.RemovePoint(l_spiSlaveCharName, l_pointsCount - 1);
                                                 }
-                                                l_pointData = new CPoint(l_dDate, 1) { Sender = dirat, Color = EventModel.ChartColors[EDrawEventValue.CharSPISlave] };
+                                                l_pointData = new CPoint(l_dDate, 1) { Sender = l_indexSender, Color = EventModel.ChartColors[EDrawEventValue.CharSPISlave] };
                                                 EventModel.AddPoint(l_spiSlaveCharName, l_pointData);
                                                 _CharSpiSlaveRunning = true;
                                             }
@@ -1160,7 +1160,7 @@ namespace MelleVel
                                                 {
                                                     EventModel.RemovePoint(l_ContactDclbCharName, l_pointsCount - 1);
                                                 }
-                                                l_pointData = new CPoint(l_dDate, 1) { Sender = dirat };
+                                                l_pointData = new CPoint(l_dDate, 1) { Sender = l_indexSender };
                                                 l_pointData.Color = l_mpEvent.Sender == ESender.DCLB_Command ? EventModel.ChartColors[EDrawEventValue.CharDCLCommand] : EventModel.ChartColors[EDrawEventValue.CharDCLResponse];
                                                 EventModel.AddPoint(l_ContactDclbCharName, l_pointData);
                                                 _CharDclbRunning = true;
@@ -1178,7 +1178,7 @@ namespace MelleVel
                                                         case CMpSequenceEvent.ESequenceType.SequenceZ:
                                                             if (_FrameDclbRunning)
                                                             {
-                                                                AddDclbSequencePoints(l_mpEvent, l_dDate, dirat, EventModel.ChartColors[EDrawEventValue.SequenceDCL_PCD], "(Z)", true, false);
+                                                                AddDclbSequencePoints(l_mpEvent, l_dDate, l_indexSender, EventModel.ChartColors[EDrawEventValue.SequenceDCL_PCD], "(Z)", true, false);
                                                             }
                                                             else
                                                             {
@@ -1194,14 +1194,14 @@ namespace MelleVel
                                                         case CMpSequenceEvent.ESequenceType.SequenceY:
                                                             if (_FrameDclbRunning)
                                                             {
-                                                                AddDclbSequencePoints(l_mpEvent, l_dDate, dirat, EventModel.ChartColors[EDrawEventValue.SequenceDCL_PCD], "(Z)", true, false);
+                                                                AddDclbSequencePoints(l_mpEvent, l_dDate, l_indexSender, EventModel.ChartColors[EDrawEventValue.SequenceDCL_PCD], "(Z)", true, false);
                                                             }
                                                             _PreviousDclSeqDate = l_dDate;
                                                             break;
                                                         case CMpSequenceEvent.ESequenceType.SequenceEofPcd:
                                                             if (_FrameDclbRunning)
                                                             {
-                                                                AddDclbSequencePoints(l_mpEvent, l_dDate, dirat, EventModel.ChartColors[EDrawEventValue.SequenceDCL_PCD], "(Z)", true, false);
+                                                                AddDclbSequencePoints(l_mpEvent, l_dDate, l_indexSender, EventModel.ChartColors[EDrawEventValue.SequenceDCL_PCD], "(Z)", true, false);
                                                             }
                                                             _PreviousDclSeqDate = l_dDate;
                                                             _FrameDclbRunning = false;
@@ -1209,7 +1209,7 @@ namespace MelleVel
                                                         case CMpSequenceEvent.ESequenceType.SequenceD:
                                                             if (_FrameDclbRunning)
                                                             {
-                                                                AddDclbSequencePoints(l_mpEvent, l_dDate, dirat, EventModel.ChartColors[EDrawEventValue.SequenceDCL_PICC], "(D)", true, false);
+                                                                AddDclbSequencePoints(l_mpEvent, l_dDate, l_indexSender, EventModel.ChartColors[EDrawEventValue.SequenceDCL_PICC], "(D)", true, false);
                                                             }
                                                             else
                                                             {
@@ -1223,7 +1223,7 @@ namespace MelleVel
                                                             {
                                                                 // E is the only sequence that does not mirror the
                                                                 // lead-in segment of the first sequence.
-                                                                AddDclbSequencePoints(l_mpEvent, l_dDate, dirat, EventModel.ChartColors[EDrawEventValue.SequenceDCL_PICC], "(D)", false, false);
+                                                                AddDclbSequencePoints(l_mpEvent, l_dDate, l_indexSender, EventModel.ChartColors[EDrawEventValue.SequenceDCL_PICC], "(D)", false, false);
                                                             }
                                                             _PreviousDclSeqDate = l_dDate;
                                                             break;
@@ -1232,7 +1232,7 @@ namespace MelleVel
                                                             {
                                                                 // F closes the frame. It also drops any DCLB
                                                                 // character that started and never ended.
-                                                                AddDclbSequencePoints(l_mpEvent, l_dDate, dirat, EventModel.ChartColors[EDrawEventValue.SequenceDCL_PICC], "(D)", true, true);
+                                                                AddDclbSequencePoints(l_mpEvent, l_dDate, l_indexSender, EventModel.ChartColors[EDrawEventValue.SequenceDCL_PICC], "(D)", true, true);
                                                             }
                                                             _FrameDclbRunning = false;
                                                             _PreviousDclSeqDate = l_dDate;
@@ -1245,7 +1245,7 @@ namespace MelleVel
 
                                                     // Create data entry if doesn't exist
                                                     EventModel.AddKey(l_ContactDclbCharName);
-                                                    l_pointData = new CPoint(l_dDate, 1) { Sender = dirat, Color = l_mpEvent.Sender == ESender.DCLB_OpenCommand ? EventModel.ChartColors[EDrawEventValue.CharDCLCommand] : EventModel.ChartColors[EDrawEventValue.CharDCLResponse] };
+                                                    l_pointData = new CPoint(l_dDate, 1) { Sender = l_indexSender, Color = l_mpEvent.Sender == ESender.DCLB_OpenCommand ? EventModel.ChartColors[EDrawEventValue.CharDCLCommand] : EventModel.ChartColors[EDrawEventValue.CharDCLResponse] };
                                                     EventModel.AddPoint(l_ContactDclbCharName, l_pointData);
                                                     _CharDclbRunning = true;
                                                 }
@@ -1263,7 +1263,7 @@ namespace MelleVel
                                                 {
                                                     EventModel.RemovePoint(l_ContactDclbCharName, l_pointsCount - 1);
                                                 }
-                                                l_pointData = new CPoint(l_dDate, 1) { Sender = dirat, Color = EventModel.ChartColors[EDrawEventValue.CharDCL] };
+                                                l_pointData = new CPoint(l_dDate, 1) { Sender = l_indexSender, Color = EventModel.ChartColors[EDrawEventValue.CharDCL] };
                                                 EventModel.AddPoint(l_ContactDclbCharName, l_pointData);
                                                 _CharDclbHcrRunning = true;
                                             }
@@ -1282,7 +1282,7 @@ namespace MelleVel
                                 CMpCharacterErrorEvent l_mpEvent = (CMpCharacterErrorEvent)l_event;
 
                                 // Common features to all parity errors
-                                l_pointData = new CPoint(l_event.EventDate, 0) { Color = EventModel.ChartColors[EDrawEventValue.SignalError], Sender = dirat };
+                                l_pointData = new CPoint(l_event.EventDate, 0) { Color = EventModel.ChartColors[EDrawEventValue.SignalError], Sender = l_indexSender };
 
                                 switch (l_mpEvent.Error)
                                 {
@@ -1354,7 +1354,7 @@ namespace MelleVel
                                     // later branches for this event.
                                     continue;
                                 }
-                                l_pointData = new CPoint(l_event.EventDate, 0) { Sender = dirat };
+                                l_pointData = new CPoint(l_event.EventDate, 0) { Sender = l_indexSender };
                                 switch ((CMpOtherEventsEvent.EOtherEvents)l_mpEvent.Event)  // SOF
                                 {
                                     case CMpOtherEventsEvent.EOtherEvents.SOF_SWP_CLF:
@@ -1531,7 +1531,7 @@ namespace MelleVel
                                                     l_etu = ConvertToEtuEvent(l_event.EventDate, _freq, _etuValue);
                                                 }
 
-                                                l_pointData = new CPoint(l_event.EventDate, 1) { Sender = dirat };
+                                                l_pointData = new CPoint(l_event.EventDate, 1) { Sender = l_indexSender };
                                                 l_pointData.Color = EventModel.ChartColors[EDrawEventValue.CharDCLCommand];
                                                 l_pointData.Title = "(SOF)";
 
@@ -1570,7 +1570,7 @@ namespace MelleVel
                                                     l_etu = ConvertToEtuEvent(l_event.EventDate, _freq, _etuValue);
                                                 }
 
-                                                l_pointData = new CPoint(l_event.EventDate, 1) { Sender = dirat };
+                                                l_pointData = new CPoint(l_event.EventDate, 1) { Sender = l_indexSender };
                                                 l_pointData.Color = EventModel.ChartColors[EDrawEventValue.CharDCLResponse];
                                                 l_pointData.Title = "(SOF)";
 
@@ -1598,7 +1598,7 @@ namespace MelleVel
                                                 string l_ContactDclbCharName = EventModel.SignalNames[EDrawEventValue.CharDCL];
                                                 EventModel.AddKey(l_ContactDclbCharName);
 
-                                                l_pointData = new CPoint(l_event.EventDate, 1) { Sender = dirat };
+                                                l_pointData = new CPoint(l_event.EventDate, 1) { Sender = l_indexSender };
                                                 l_pointData.Color = EventModel.ChartColors[EDrawEventValue.CharDCLCommand];
                                                 l_pointData.Title = "(EOF)";
                                                 int l_pointsCount = EventModel.CountPoints(l_ContactDclbCharName);
@@ -1625,7 +1625,7 @@ namespace MelleVel
                                                 string l_ContactDclbCharName = EventModel.SignalNames[EDrawEventValue.CharDCL];
                                                 EventModel.AddKey(l_ContactDclbCharName);
 
-                                                l_pointData = new CPoint(l_event.EventDate, 1) { Sender = dirat };
+                                                l_pointData = new CPoint(l_event.EventDate, 1) { Sender = l_indexSender };
                                                 l_pointData.Color = EventModel.ChartColors[EDrawEventValue.CharDCLResponse];
                                                 l_pointData.Title = "(EOF)";
                                                 // Remove the measure !
@@ -1666,7 +1666,7 @@ namespace MelleVel
                                 // Cast event.
                                 CMpColisionEvent l_mpEvent = (CMpColisionEvent)l_event;
                                 // Common features to all collision events
-                                l_pointData = new CPoint(l_event.EventDate, 0) { Color = EventModel.ChartColors[EDrawEventValue.SignalCollision], IsError = true, Sender = dirat };
+                                l_pointData = new CPoint(l_event.EventDate, 0) { Color = EventModel.ChartColors[EDrawEventValue.SignalCollision], IsError = true, Sender = l_indexSender };
                                 switch (l_mpEvent.StatusDetect)
                                 {
                                     case CMpColisionEvent.EColisionStatus.Static:
@@ -1696,7 +1696,7 @@ namespace MelleVel
                                 if (l_mpEvent.isDclb)
                                 {
                                     //Log event to screen.     
-                                    l_pointData = new CPoint(l_event.EventDate, 0) { Sender = dirat, Color = EventModel.ChartColors[EDrawEventValue.SignalDclb], Title = CMpEtuChangeEvent.GetDclbBaudrate(l_mpEvent.ChangedEtu) };
+                                    l_pointData = new CPoint(l_event.EventDate, 0) { Sender = l_indexSender, Color = EventModel.ChartColors[EDrawEventValue.SignalDclb], Title = CMpEtuChangeEvent.GetDclbBaudrate(l_mpEvent.ChangedEtu) };
                                     EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.SignalDclb], l_pointData);
                                 }
                             }
@@ -1724,7 +1724,7 @@ namespace MelleVel
                                         _etuThresholdValues.Add(_etuValue);
                                     }
                                     //Log event to screen.     
-                                    l_pointData = new CPoint(l_event.EventDate, 0) { Sender = dirat, Title = l_mpEvent.EtuValue.ToString(), Color = EventModel.ChartColors[EDrawEventValue.ETUChange] };
+                                    l_pointData = new CPoint(l_event.EventDate, 0) { Sender = l_indexSender, Title = l_mpEvent.EtuValue.ToString(), Color = EventModel.ChartColors[EDrawEventValue.ETUChange] };
                                     EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.ETUChange], l_pointData);
 
                                     string contactIO = EventModel.SignalNames[EDrawEventValue.ContactIO];
@@ -1763,11 +1763,11 @@ namespace MelleVel
                                             {
                                                 if (_clkEvents[ClkStartMeas, ClkUnitNs] == -1)
                                                 {
-                                                    l_pointData = new CPoint(l_event.EventDate, 1, l_etu) { OtherIndication = 1, Sender = dirat };
+                                                    l_pointData = new CPoint(l_event.EventDate, 1, l_etu) { OtherIndication = 1, Sender = l_indexSender };
                                                 }
                                                 else
                                                 {
-                                                    l_pointData = new CPoint(_clkEvents[ClkStartMeas, ClkUnitNs], 1, _clkEvents[ClkStartMeas, ClkUnitEtu]) { OtherIndication = 1, Sender = dirat };
+                                                    l_pointData = new CPoint(_clkEvents[ClkStartMeas, ClkUnitNs], 1, _clkEvents[ClkStartMeas, ClkUnitEtu]) { OtherIndication = 1, Sender = l_indexSender };
                                                 }
                                                 l_pointData.Color = EventModel.ChartColors[EDrawEventValue.ClockState];
                                                 EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.ClockState], l_pointData);
@@ -1791,7 +1791,7 @@ namespace MelleVel
                                             if (_ClockToogle)
                                             {
                                                 // We should have a frequency here
-                                                l_pointData = new CPoint(l_event.EventDate, 0, l_etu) { OtherIndication = 1, Color = EventModel.ChartColors[EDrawEventValue.ClockState], Sender = dirat };
+                                                l_pointData = new CPoint(l_event.EventDate, 0, l_etu) { OtherIndication = 1, Color = EventModel.ChartColors[EDrawEventValue.ClockState], Sender = l_indexSender };
                                                 if (_header.ConfigurationFlags.EventDateUnit == CConfigurationFlags.EEventDateUnit.EventDateUnitTime
                                                     && _freq > 0
                                                     && _UnknownFreq == false)
@@ -1866,7 +1866,7 @@ namespace MelleVel
                                             _clkEvents[ClkChangeMeas, ClkUnitEtu] = l_etu;
                                             if (_ClockToogle)
                                             {
-                                                l_pointData = new CPoint(l_event.EventDate, 0, l_etu) { OtherIndication = 1, Color = EventModel.ChartColors[EDrawEventValue.ClockState], Sender = dirat };
+                                                l_pointData = new CPoint(l_event.EventDate, 0, l_etu) { OtherIndication = 1, Color = EventModel.ChartColors[EDrawEventValue.ClockState], Sender = l_indexSender };
                                                 if (_header.ConfigurationFlags.EventDateUnit == CConfigurationFlags.EEventDateUnit.EventDateUnitTime
                                                     && _freq > 0
                                                     && _UnknownFreq == false)
@@ -1874,7 +1874,7 @@ namespace MelleVel
                                                     l_pointData.Title = string.Format(l_culture, "{0:n} MHz", Math.Round(_freq, 2));
                                                 }
                                                 EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.ClockState], l_pointData);
-                                                l_pointData = new CPoint(l_event.EventDate, 0, l_etu) { OtherIndication = 1, Color = EventModel.ChartColors[EDrawEventValue.ClockState], Sender = dirat };
+                                                l_pointData = new CPoint(l_event.EventDate, 0, l_etu) { OtherIndication = 1, Color = EventModel.ChartColors[EDrawEventValue.ClockState], Sender = l_indexSender };
                                                 EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.ClockState], l_pointData);
                                             }
                                             _UnknownFreq = true;
@@ -1928,7 +1928,7 @@ namespace MelleVel
                                         // has no previous level.
                                         if (EventModel.CountPoints(l_vccPointName) != 0)
                                         {
-                                            l_pointData = new CPoint(l_dDate, _VccSpyMeasurePrevious) { Sender = dirat };
+                                            l_pointData = new CPoint(l_dDate, _VccSpyMeasurePrevious) { Sender = l_indexSender };
 
                                             if ((_VccSpyMeasurePrevious <= -1000) || (_VccSpyMeasurePrevious >= 1000))
                                             {
@@ -1948,7 +1948,7 @@ namespace MelleVel
                                         #endregion
 
                                         #region Create current Vcc measure point
-                                        l_pointData = new CPoint(l_dDate, _VccSpyMeasure) { Sender = dirat };
+                                        l_pointData = new CPoint(l_dDate, _VccSpyMeasure) { Sender = l_indexSender };
 
                                         if ((_VccSpyMeasure <= -1000) || (_VccSpyMeasure >= 1000))
                                         {
@@ -1990,7 +1990,7 @@ namespace MelleVel
 
                                         if (EventModel.CountPoints(l_iccPointName) != 0)
                                         {
-                                            l_pointData = new CPoint(l_dDate, _IccSpyMeasurePrevious) { Sender = dirat };
+                                            l_pointData = new CPoint(l_dDate, _IccSpyMeasurePrevious) { Sender = l_indexSender };
 
                                             if ((_IccSpyMeasurePrevious <= -1000000) || (_IccSpyMeasurePrevious >= 1000000))
                                             {
@@ -2010,7 +2010,7 @@ namespace MelleVel
                                         #endregion
 
                                         #region Create current Icc measure point
-                                        l_pointData = new CPoint(l_dDate, _IccSpyMeasure) { Sender = dirat };
+                                        l_pointData = new CPoint(l_dDate, _IccSpyMeasure) { Sender = l_indexSender };
 
                                         if ((_IccSpyMeasure <= -1000000) || (_IccSpyMeasure >= 1000000))
                                         {
@@ -2041,7 +2041,7 @@ namespace MelleVel
                             else if (CheckType(l_event.EventType, CMPLogType.EMPLogEventType.OverRun_Event))
                             {
 
-                                l_pointData = new CPoint(l_event.EventDate, 0) { Sender = dirat, Color = EventModel.ChartColors[EDrawEventValue.OverRun], Title = "OVERRUN" };
+                                l_pointData = new CPoint(l_event.EventDate, 0) { Sender = l_indexSender, Color = EventModel.ChartColors[EDrawEventValue.OverRun], Title = "OVERRUN" };
 
                                 // Add the event in the good event view
                                 EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.OverRun], l_pointData);
@@ -2052,9 +2052,9 @@ namespace MelleVel
                             {
                                 CMpIccMaxMeasurementEvent l_mpEvent = (CMpIccMaxMeasurementEvent)l_event;
 
-                                if (l_lastswpuiccpadd == null)
+                                if (l_lastIccMaxEvent == null)
                                 {
-                                    l_lastswpuiccpadd = l_event;
+                                    l_lastIccMaxEvent = l_event;
                                     // Each fragment is shifted right by 4 and then left by 8 times
                                     // its position. With a left shift of 24 or more, the int can
                                     // overflow into its sign bit.
@@ -2062,7 +2062,7 @@ namespace MelleVel
                                 }
                                 else
                                 {
-                                    l_lastswpuiccpadd = l_event;
+                                    l_lastIccMaxEvent = l_event;
                                     l_scan.Add((double)((l_mpEvent.Value >> 4) << (l_scan.Count * 8)));
                                 }
                                 // Four fragments form one Icc-max value in nA, scaled to µA, mA or
@@ -2105,12 +2105,12 @@ namespace MelleVel
                                             _freq = _freqForce;
                                         // The result is thrown away. The label point carries no
                                         // etu value.
-                                        ConvertToEtuEvent(l_lastswpuiccpadd.EventDate, _freq, _etuValue);
+                                        ConvertToEtuEvent(l_lastIccMaxEvent.EventDate, _freq, _etuValue);
                                     }
 
-                                    l_pointData = new CPoint(l_lastswpuiccpadd.EventDate, 0) { Sender = dirat, Title = value.ToString("0.##") + unit, Color = EventModel.ChartColors[EDrawEventValue.SignalMaxCurrent] };
+                                    l_pointData = new CPoint(l_lastIccMaxEvent.EventDate, 0) { Sender = l_indexSender, Title = value.ToString("0.##") + unit, Color = EventModel.ChartColors[EDrawEventValue.SignalMaxCurrent] };
                                     EventModel.AddEventToModel(EventModel.SignalNames[EDrawEventValue.SignalMaxCurrent], l_pointData);
-                                    l_lastswpuiccpadd = l_event;
+                                    l_lastIccMaxEvent = l_event;
 
                                     l_scan.Clear();
                                 }

@@ -329,10 +329,10 @@ namespace MelleVel.Drawers.Mp500
                 var serialCache = CountPointsCache( key );
 
                 // delete only what both cache and lod already used
-                var minServial = Math.Min( serialCache, serialLod );
+                var minSerial = Math.Min( serialCache, serialLod );
 
                 // don't count already deleted items
-                var toDelete = minServial - serialDeleted;
+                var toDelete = minSerial - serialDeleted;
 
                 // no need to check version flag for '_deletedPointsCount' as it will never decrease
                 if ( toDelete > 0 )

@@ -784,20 +784,20 @@ namespace MelleVel.Drawers.Mp500
                     if (measure.MeasurementType.Equals(EMp500MeasurementEvent.FcError))
                     {
                         double wpcfrequence = measure.MeasuredValue;
-                        double _lastfrequenceWpc = _frequenceWpc;
+                        double lastFrequenceWpc = _frequenceWpc;
                         _frequenceWpc = CFormulas.ConvertsFrequencyMeasureTo_kHz((decimal)wpcfrequence);
                         // A marker is added only when a previous value exists (non-zero) and the
                         // new value differs from it. The label carries the old value, because the
                         // marker closes the period that ended. The second point, one unit later,
                         // gives the marker a visible width.
-                        if (!_lastfrequenceWpc.MpEqual10DigitsPrecision(0) && !_lastfrequenceWpc.MpEqual10DigitsPrecision(_frequenceWpc))
+                        if (!lastFrequenceWpc.MpEqual10DigitsPrecision(0) && !lastFrequenceWpc.MpEqual10DigitsPrecision(_frequenceWpc))
                         {
-                            string measure1SignalTitle = EventModel.EventDrawingSelector.ChooseSignalNameFromColor(EMp500TransitionEvent.Wpc_FrequencyStop);
-                            string msg = string.Format(CultureInfo.GetCultureInfo("en-US"), "{0:n1} kHz", Math.Round(_lastfrequenceWpc, 2));
+                            string markerSignalTitle = EventModel.EventDrawingSelector.ChooseSignalNameFromColor(EMp500TransitionEvent.Wpc_FrequencyStop);
+                            string msg = string.Format(CultureInfo.GetCultureInfo("en-US"), "{0:n1} kHz", Math.Round(lastFrequenceWpc, 2));
                             point = new CPoint(measure.EventDate, 1) { Title = msg, Color = measureColor, Sender = direction };
-                            EventModel.AddEventToModel(measure1SignalTitle, point);
+                            EventModel.AddEventToModel(markerSignalTitle, point);
                             point = new CPoint(measure.EventDate + 1, 1) { Color = measureColor, Sender = direction };
-                            EventModel.AddEventToModel(measure1SignalTitle, point);
+                            EventModel.AddEventToModel(markerSignalTitle, point);
                         }
                     }
                     // Specific behaviours if it is Voltage or Frequency and HighMin doesn't exist, then LowMax
@@ -816,12 +816,12 @@ namespace MelleVel.Drawers.Mp500
                                 // marker.
                                 if (!lastfrequence.MpEqual10DigitsPrecision(0) && !lastfrequence.MpEqual10DigitsPrecision(_frequence))
                                 {
-                                    string measure1SignalTitle = EventModel.EventDrawingSelector.ChooseSignalNameFromColor(EMp500TransitionEvent.C4Detected);
+                                    string markerSignalTitle = EventModel.EventDrawingSelector.ChooseSignalNameFromColor(EMp500TransitionEvent.C4Detected);
                                     string msg = string.Format(CultureInfo.GetCultureInfo("en-US"), "{0:n} MHz", Math.Round(lastfrequence, 2));
                                     point = new CPoint(measure.EventDate, 1, eventXInEtu) { Color = measureColor, Title = msg, Sender = direction };
-                                    EventModel.AddEventToModel(measure1SignalTitle, point);
+                                    EventModel.AddEventToModel(markerSignalTitle, point);
                                     point = new CPoint(measure.EventDate + 1, 1, eventXInEtu + 0.01) { Color = measureColor, Sender = direction };
-                                    EventModel.AddEventToModel(measure1SignalTitle, point);
+                                    EventModel.AddEventToModel(markerSignalTitle, point);
                                 }
                             }
                             else
@@ -832,12 +832,12 @@ namespace MelleVel.Drawers.Mp500
                                 // added only when a non-zero value changes.
                                 if (!lastdutyCycle.MpEqual10DigitsPrecision(0) && !lastdutyCycle.MpEqual10DigitsPrecision(_dutyCycle))
                                 {
-                                    string measure1SignalTitle = EventModel.EventDrawingSelector.ChooseSignalNameFromColor(EMp500TransitionEvent.Wpc_Stop);
+                                    string markerSignalTitle = EventModel.EventDrawingSelector.ChooseSignalNameFromColor(EMp500TransitionEvent.Wpc_Stop);
                                     string msg = string.Format(CultureInfo.GetCultureInfo("en-US"), "{0:n1} %", Math.Round(lastdutyCycle, 2));
                                     point = new CPoint(measure.EventDate, 1) { Color = measureColor, Title = msg, Sender = direction };
-                                    EventModel.AddEventToModel(measure1SignalTitle, point);
+                                    EventModel.AddEventToModel(markerSignalTitle, point);
                                     point = new CPoint(measure.EventDate + 1, 1) { Color = measureColor, Sender = direction };
-                                    EventModel.AddEventToModel(measure1SignalTitle, point);
+                                    EventModel.AddEventToModel(markerSignalTitle, point);
                                 }
                             }
                         }
@@ -860,12 +860,12 @@ namespace MelleVel.Drawers.Mp500
                                 // flag, so the next phase reading is taken as a first one.
                                 if (_firstMesurePhase_found && !lastphaseRadio.MpEqual10DigitsPrecision(_phaseRadio))
                                 {
-                                    string measure1SignalTitle = EventModel.EventDrawingSelector.ChooseSignalNameFromColor(EMp500TransitionEvent.Wpc_PhaseError);
+                                    string markerSignalTitle = EventModel.EventDrawingSelector.ChooseSignalNameFromColor(EMp500TransitionEvent.Wpc_PhaseError);
                                     string msg = string.Format(CultureInfo.GetCultureInfo("en-US"), "{0:n1}°", Math.Round(lastphaseRadio, 2));
                                     point = new CPoint(measure.EventDate, 1) { Color = measureColor, Title = msg, Sender = direction };
-                                    EventModel.AddEventToModel(measure1SignalTitle, point);
+                                    EventModel.AddEventToModel(markerSignalTitle, point);
                                     point = new CPoint(measure.EventDate + 1, 1) { Color = measureColor, Sender = direction };
-                                    EventModel.AddEventToModel(measure1SignalTitle, point);
+                                    EventModel.AddEventToModel(markerSignalTitle, point);
                                 }
                                 _firstMesurePhase_found = true;
                             }
@@ -954,16 +954,16 @@ namespace MelleVel.Drawers.Mp500
         /// <param name="eventBlockNumber"></param>
         /// <param name="blockContainsHeader"></param>
         /// <param name="entryDecoder"></param>
-        /// <param name="entryD"></param>
+        /// <param name="mpLogDecoder"></param>
         /// <returns></returns>
         public static double DrawMeasures(CMp500HeaderContactLess cMp500HeaderContactLess, List<CEventBase> eventsList, int eventBlockNumber,
-            bool blockContainsHeader, CDecoder entryDecoder, CDecoderMPLogC entryD)
+            bool blockContainsHeader, CDecoder entryDecoder, CDecoderMPLogC mpLogDecoder)
         {
-            return Instance.DrawMeasureEvents(cMp500HeaderContactLess, eventsList, eventBlockNumber, blockContainsHeader, entryDecoder, entryD);
+            return Instance.DrawMeasureEvents(cMp500HeaderContactLess, eventsList, eventBlockNumber, blockContainsHeader, entryDecoder, mpLogDecoder);
         }
 
         private double DrawMeasureEvents(CMp500HeaderContactLess cMp500HeaderContactLess, List<CEventBase> eventsList, int eventBlockNumber,
-            bool blockContainsHeader, CDecoder entryDecoder, CDecoderMPLogC entryD)
+            bool blockContainsHeader, CDecoder entryDecoder, CDecoderMPLogC mpLogDecoder)
         {
             // A null or empty list draws nothing and returns 0.
             if (eventsList == null || eventsList.Count == 0)
@@ -991,9 +991,9 @@ namespace MelleVel.Drawers.Mp500
 
             // The burst start date is taken once, from the first non-header block with a decoder.
             // It stays fixed until Reinit sets it back to -1.
-            if (_startRfBurstMeasureTime == -1 && !blockContainsHeader && entryD != null)
+            if (_startRfBurstMeasureTime == -1 && !blockContainsHeader && mpLogDecoder != null)
             {
-                _startRfBurstMeasureTime = entryD.BurstMeasureStartDate;
+                _startRfBurstMeasureTime = mpLogDecoder.BurstMeasureStartDate;
             }
 
             double newStartDate = 0;
