@@ -247,8 +247,7 @@ namespace MelleVel {
 			CPointCompact.SetPalette(palette);
 
 			fileStream.Position = pos;
-			var result = extraDataSize + 8;
-			return result;
+			return extraDataSize + 8;
 		}
 
 		private void EventToOutputStrategy_Evt_DecodingStarted(object sender, EventArgs e) {
@@ -402,8 +401,7 @@ namespace MelleVel {
 
 		private List<double> CacheReadListDoubleReversed(System.IO.Stream fileStream) {
 			int count = CacheSerialUtils.CacheReadIntReversed(fileStream);
-			List<double> ret = CacheReadListDoubleReversed(fileStream, count);
-			return ret;
+			return CacheReadListDoubleReversed(fileStream, count);
 		}
 
 		private void CacheReadXValueMinMax(System.IO.Stream fileStream) {

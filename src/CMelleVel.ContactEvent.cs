@@ -35,7 +35,7 @@ namespace MelleVel
             // grouping, whatever the user's locale; 13.56 MHz renders as "13.56 MHz".
             var cultureInfo = CultureInfo.GetCultureInfo(@"en-US");
             var logEvent = eventBase as CMp300LogEvent;
-            var etuValue = (double) 0;
+            double etuValue = 0;
             // etu is never changed in this method, so the threshold bookkeeping below always runs.
             var etu = 0;
             
@@ -166,11 +166,11 @@ namespace MelleVel
                                     // remembered as the previous glitch position.
                                     if (eventBase.EventShouldNotBeDisplayed)
                                     {
-                                        pointEventModel = new CPoint((double)cutFrom, firstValue == 0 ? 1 : 0, etuValue){Sender = indexSender};
+                                        pointEventModel = new CPoint(cutFrom, firstValue == 0 ? 1 : 0, etuValue){Sender = indexSender};
                                     }
                                     else
                                     {
-                                        pointEventModel = new CPoint((double)cutFrom, firstValue, etuValue){Sender = indexSender};
+                                        pointEventModel = new CPoint(cutFrom, firstValue, etuValue){Sender = indexSender};
                                         _previousGlitches[name] = pointEventModel;
                                     }
 

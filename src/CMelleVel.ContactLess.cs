@@ -46,7 +46,6 @@ namespace MelleVel
 
             if (isEventHeaderBlock)
             {
-                _header = (CHeaderContactLess) _header;
                 offSet = 1;
             }
 
@@ -549,9 +548,8 @@ namespace MelleVel
 
                                 if (typeToFilter == 4 || typeToFilter == 5)
                                 {
-                                    var detectCarrierType = typeToFilter;
                                     string detectCarrierTypeName;
-                                    switch (detectCarrierType)
+                                    switch (typeToFilter)
                                     {
                                         case 4:
                                             detectCarrierTypeName = "One";

@@ -92,7 +92,7 @@ namespace MelleVel
                     {
                         if (_freq == 0 && l_eventList.Count > 0)
                         {
-                            CalculateFrequency(l_eventList, (CHeaderContact)_header, ((CHeaderContact)_header).TraceType);
+                            CalculateFrequency(l_eventList, l_headerContact, l_headerContact.TraceType);
                         }
                         if (_freq == 0 && FrequencyConversionEvent != null)
                         {
@@ -114,7 +114,7 @@ namespace MelleVel
 
                 // Only contact traces are drawn here. Current and voltage measure traces skip this
                 // loop and go straight to the burst handling below.
-                if (l_eventList.Count != 0 && ((CHeaderContact)_header).TraceType == CTraceEvents.ETraceType.Contact_Trace)
+                if (l_eventList.Count != 0 && l_headerContact.TraceType == CTraceEvents.ETraceType.Contact_Trace)
                 {
 
                     // ***********************************************
@@ -202,7 +202,7 @@ namespace MelleVel
                                     // at the cut start. This gives the line a level to start from
                                     // before the first edge.
                                     EventModel.AddKey(l_contactname);
-                                    switch ((CMpSignalStateChangedEvent.EContacts)l_mpEvent.Contact)
+                                    switch (l_mpEvent.Contact)
                                     {
                                         case CMpSignalStateChangedEvent.EContacts.IsoInChanged:
                                         case CMpSignalStateChangedEvent.EContacts.SwpClfChanged:
@@ -1327,7 +1327,7 @@ namespace MelleVel
                                 // drawn.
                                 if (l_event.EventShouldNotBeDisplayed)
                                 {
-                                    switch ((CMpOtherEventsEvent.EOtherEvents)l_mpEvent.Event)  // SOF
+                                    switch (l_mpEvent.Event)  // SOF
                                     {
                                         case CMpOtherEventsEvent.EOtherEvents.SOF_SWP_CLF:
                                             {
@@ -1355,7 +1355,7 @@ namespace MelleVel
                                     continue;
                                 }
                                 l_pointData = new CPoint(l_event.EventDate, 0) { Sender = l_indexSender };
-                                switch ((CMpOtherEventsEvent.EOtherEvents)l_mpEvent.Event)  // SOF
+                                switch (l_mpEvent.Event)  // SOF
                                 {
                                     case CMpOtherEventsEvent.EOtherEvents.SOF_SWP_CLF:
                                         {
@@ -2058,12 +2058,12 @@ namespace MelleVel
                                     // Each fragment is shifted right by 4 and then left by 8 times
                                     // its position. With a left shift of 24 or more, the int can
                                     // overflow into its sign bit.
-                                    l_scan.Add((double)((l_mpEvent.Value >> 4) << (l_scan.Count * 8)));
+                                    l_scan.Add((l_mpEvent.Value >> 4) << (l_scan.Count * 8));
                                 }
                                 else
                                 {
                                     l_lastIccMaxEvent = l_event;
-                                    l_scan.Add((double)((l_mpEvent.Value >> 4) << (l_scan.Count * 8)));
+                                    l_scan.Add((l_mpEvent.Value >> 4) << (l_scan.Count * 8));
                                 }
                                 // Four fragments form one Icc-max value in nA, scaled to µA, mA or
                                 // A at each step of 1000.
@@ -2073,8 +2073,7 @@ namespace MelleVel
                                     double value = 0;
                                     foreach (double dval in l_scan)
                                     {
-                                        double current = (double)dval;
-                                        value += current;
+                                        value += dval;
                                     }
 
 

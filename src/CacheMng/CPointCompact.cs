@@ -15,9 +15,7 @@ namespace MelleVel.CacheMng
             if (String.IsNullOrEmpty(str))
                 return new byte[0];
 
-            var strBuffer = Encoding.UTF8.GetBytes(str);
-
-            return strBuffer;
+            return Encoding.UTF8.GetBytes(str);
         }
 
         private static String GetStringFromBytes(byte[] bytes, int offset)
@@ -27,9 +25,7 @@ namespace MelleVel.CacheMng
             if (bytes.Length == 0 || bytes.Length == offset)
                 return null;
 
-            var str = Encoding.UTF8.GetString(bytes, offset, bytes.Length - offset);
-
-            return str;
+            return Encoding.UTF8.GetString(bytes, offset, bytes.Length - offset);
         }
 
         private static string GetStringFromBytes(byte[] bytes, int offset, int size)
@@ -41,9 +37,7 @@ namespace MelleVel.CacheMng
             if (bytes.Length == 0 || size == 0)
                 return null;
 
-            var str = Encoding.UTF8.GetString(bytes, offset, size);
-
-            return str;
+            return Encoding.UTF8.GetString(bytes, offset, size);
         }
 
         public static CPoint CPointFromBytes(byte[] data, int offset = 0, int size = 0)
@@ -61,8 +55,7 @@ namespace MelleVel.CacheMng
             var titleSize = size == 0 ? -1 : size - 27;
             // The title sits after the flag, at offset 27, even though it is read last.
             var title = GetStringFromBytes(data, offset + sizeof(Byte) + sizeof(Byte) + sizeof(Double) + sizeof(Double) + sizeof(Double) + sizeof(Boolean), titleSize);
-            var p = new CPoint {EtuValue = etu, XValue = div, YValue = current, Title = title, OtherIndication = indication, IsError = isError};
-            return p;
+            return new CPoint {EtuValue = etu, XValue = div, YValue = current, Title = title, OtherIndication = indication, IsError = isError};
         }
 
         public static Dictionary<int, byte> Palette

@@ -611,9 +611,6 @@ namespace MelleVel.Drawers.Mp500
                 // get how many points were cached
                 int nCached = CountPointsCache(key);
                 
-                // get how many currently was drawn
-                int nLoded = CountPointsLod(key);
-
                 // compute number of current cache points
                 int firstPointToCache = nCached;
 
