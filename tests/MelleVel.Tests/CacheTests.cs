@@ -8,7 +8,7 @@ using Xunit;
 
 namespace MelleVel.Tests
 {
-	// J7 (save the cache at decoding end) and J8 (load a window of it at decoding start).
+	// Saving the cache at decoding end, and loading a window of it at decoding start.
 	public class CacheTests
 	{
 		private static Action<CDecoderMPLogC> Cache(EDecoderModes mode, double fromPercent = 0, double toPercent = 100)

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace MelleVel.Tests
 {
-	// J2 (MP300 device messages), J3 (continuous-RF burst) and J10 (cancel).
+	// MP300 device messages, the continuous-RF burst, and cancelling.
 	public class ContactlessTests
 	{
 		private const string Header = "header CHeaderContactLess Identifier=MP300CL TraceType=DEVICE_MESSAGE\n";

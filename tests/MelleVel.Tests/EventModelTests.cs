@@ -7,7 +7,7 @@ using Xunit;
 
 namespace MelleVel.Tests
 {
-	// J9: the viewer's two passes over the drawn points.
+	// The viewer's two passes over the drawn points.
 	public class EventModelTests
 	{
 		private static void AddPoints(int count)

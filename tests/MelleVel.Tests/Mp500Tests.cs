@@ -3,7 +3,7 @@ using Xunit;
 
 namespace MelleVel.Tests
 {
-	// J4 (MP500 device messages, SignalEventDrawer.DrawSignals) and J5 (RF measures, DrawMeasures).
+	// MP500 device messages (SignalEventDrawer.DrawSignals) and RF measures (DrawMeasures).
 	public class Mp500Tests
 	{
 		private const string Header = "header CMp500HeaderContactLess Identifier=MP500 IsMp007Trace=true TraceType=DEVICE_MESSAGE\n";
